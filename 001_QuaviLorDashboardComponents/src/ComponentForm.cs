@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using QuaviLor.Dashboard.Components.Controls;
-using QuaviLor.Dashboard.Core;
 using QuaviLor.Dashboard.Themer;
 
 namespace QuaviLor.Dashboard.Components
@@ -77,7 +76,7 @@ namespace QuaviLor.Dashboard.Components
 			// Any failure while loading the theme is swallowed. The form is then left without a
 			// close button and with a null gradient, which OnPaint tolerates.
 			try {
-				ThemeClass theme = new ThemeClass(Preferences.CurrentTheme, false);
+				ThemeClass theme = new ThemeClass(Core.Preferences.CurrentTheme, false);
 				this.bmpGradient = theme.V2MainBackground;
 				this.ComponentTextColor = theme.V2FontColor;
 			

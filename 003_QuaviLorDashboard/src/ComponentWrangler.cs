@@ -10,7 +10,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using QuaviLor.Dashboard.Components;
 using QuaviLor.Dashboard.Components.Attributes;
-using QuaviLor.Dashboard.Components.Events;
 using QuaviLor.Dashboard.Themer;
 
 namespace QuaviLor.Dashboard
@@ -25,17 +24,17 @@ namespace QuaviLor.Dashboard
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern int SendMessage(int _WindowHandler, int _WM_USER, int _data, int _id);
         #region Private Members
-        static List<IComponentInterface> _components = new List<IComponentInterface>();
+        internal static List<IComponentInterface> _components = new List<IComponentInterface>();
         static List<PrefsComponent> _ignoredComponents = new List<PrefsComponent>();
         #endregion
 
         #region Private Static Methods
-        static ThemeClass currentTheme = null;
+        internal static ThemeClass currentTheme = null;
         /// <summary>
         /// The theme is built once, on first use, from the current theme in the preferences, and is
         /// then shared by every panel loaded afterwards.
         /// </summary>
-        static void GiveComponentTheme(IComponentInterface objComponent)
+        internal static void GiveComponentTheme(IComponentInterface objComponent)
         {
             if (currentTheme == null)
                 currentTheme = new ThemeClass(Core.Preferences.CurrentTheme, false);

@@ -142,7 +142,7 @@ namespace QuaviLor.Dashboard.UserService
                 for (int i = 0; i < deps.Length; i++)
                 {
                     string path;
-                    if (deps[i].Folder == DependencyFolder.Image)
+                    if (deps[i].Folder == DependencyFolder.Images)
                         path = Core.ImagesPath + "\\";
                     else
                         path = Core.ComponentsPath + "\\";
@@ -155,7 +155,7 @@ namespace QuaviLor.Dashboard.UserService
                     fstr.Close();
                     dbcf.FileData = encFileData;
                     dbcf.FileName = deps[i].FileName;
-                    if (deps[i].Folder == DependencyFolder.Image)
+                    if (deps[i].Folder == DependencyFolder.Images)
                         dbcf.Folder = "Images";
                     else
                         dbcf.Folder = "Components";

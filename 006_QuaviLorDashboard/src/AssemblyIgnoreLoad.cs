@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using QuaviLor.Dashboard;
-using QuaviLor.Dashboard.Core;
 using QuaviLor.Dashboard.Components;
-using QuaviLor.Dashboard.Modules;
 using QuaviLor.Dashboard.Components.Attributes;
 
 namespace QuaviLor.Dashboard

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
-using QuaviLor.Dashboard.Core;
 using QuaviLor.Dashboard.Components.Attributes;
 
 namespace QuaviLor.Dashboard
@@ -73,9 +72,9 @@ namespace QuaviLor.Dashboard
                 }
                 else
                 {
-                    if (!File.Exists(Core.Core.ComponentsPath + "\\" + strDll + ".extra"))
+                    if (!File.Exists(Core.ComponentsPath + "\\" + strDll + ".extra"))
                         return false;
-                    asm = Assembly.LoadFrom(Core.Core.ComponentsPath + "\\" + strDll);
+                    asm = Assembly.LoadFrom(Core.ComponentsPath + "\\" + strDll);
                 }
             }
             catch (Exception)

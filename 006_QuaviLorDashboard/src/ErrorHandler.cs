@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
-using QuaviLor.Dashboard.Core;
 using QuaviLor.Dashboard.Components;
 using System.Reflection;
 using System.Security.Policy;
@@ -63,9 +62,9 @@ namespace QuaviLor.Dashboard
                 strDllName = strFinal;
             }
             // check if in components directory
-            if (Path.GetDirectoryName(strTemp).IndexOf(Core.Core.ComponentsPath) != -1)
+            if (Path.GetDirectoryName(strTemp).IndexOf(Core.ComponentsPath) != -1)
             {
-                if (Core.Core.Preferences.FindComponentByFileName(Path.GetFileName(strTemp)) != null)
+                if (Core.Preferences.FindComponentByFileName(Path.GetFileName(strTemp)) != null)
                 {
                     bRVal = true;
                     strDllName = Path.GetFileName(strTemp);
@@ -74,7 +73,7 @@ namespace QuaviLor.Dashboard
                 // listed component names it as a dependency.
                 if (!bRVal)
                 {
-                    if (Core.Core.Preferences.FindComponentByDependency(Path.GetFileName(strTemp)) != null)
+                    if (Core.Preferences.FindComponentByDependency(Path.GetFileName(strTemp)) != null)
                         return false;
                     else
                         return true;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Diagnostics;
-using QuaviLor.Dashboard.Core;
 
 namespace QuaviLor.Dashboard
 {
@@ -12,7 +11,7 @@ namespace QuaviLor.Dashboard
         public static void HandleThemeException()
         {
             // close/restart Dashboard
-            if (Core.Core.Preferences.CurrentTheme == "V12")
+            if (Core.Preferences.CurrentTheme == "V12")
             {
                 // Reaching here means the fallback theme itself failed, so restarting would only
                 // repeat the failure.
@@ -23,11 +22,11 @@ namespace QuaviLor.Dashboard
             {
                 // The fallback theme is saved before the restart so the new process starts with
                 // it.
-                Core.Core.Preferences.CurrentTheme = "V12";
-                Core.Core.SerializePrefs();
+                Core.Preferences.CurrentTheme = "V12";
+                Core.SerializePrefs();
                 // The new process is started before this one exits, and the argument is passed to
                 // it.
-                Process.Start(Core.Core.ApplicationPath, "/waitforit");
+                Process.Start(Core.ApplicationPath, "/waitforit");
                 Application.Exit();
             }
         }

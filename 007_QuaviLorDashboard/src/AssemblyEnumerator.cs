@@ -35,7 +35,7 @@ namespace QuaviLor.Dashboard
 			// The loader type lives in the "handler" assembly, resolved from the startup folder
 			// set as ApplicationBase above; the returned object is a proxy, so every out value
 			// crosses the domain boundary.
-			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("handler","QuaviLor.Dashboard.AssemblyLoader");
+			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
 			ArrayList arrReturnValue=new ArrayList();
 
 			foreach ( string strDLL in arrAssemblies )
@@ -49,7 +49,7 @@ namespace QuaviLor.Dashboard
 				Icon icoIconIcon=null;
 				bool isIcon=false;
 				
-				objLoader.GetAssemblyInformation(strDLL,out isIcon,out strComponentTitle,out strTechnicalName,out strPublisher,out strEmail,out strUrl,out bitBitmapIcon,out icoIconIcon);
+				objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
 				
 				arrReturnValue.Add(new AssemblyObject(strTechnicalName,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
 			}
@@ -85,7 +85,7 @@ namespace QuaviLor.Dashboard
 
 			AppDomain objAppDomain=AppDomain.CreateDomain("dbdisco",null,objSetup);
 
-			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("handler","QuaviLor.Dashboard.AssemblyLoader");
+			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
 
 			foreach ( string strDLL in strMainFiles )
 			{
@@ -98,7 +98,7 @@ namespace QuaviLor.Dashboard
 				Icon icoIconIcon=null;
 				bool isIcon=false;
 				 
-				objLoader.GetAssemblyInformation(strDLL,out isIcon,out strComponentTitle,out strTechnicalName,out strPublisher,out strEmail,out strUrl,out bitBitmapIcon,out icoIconIcon);
+				objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
 				
 				// Installed entries keep the preference's main-file path as their name, whereas
 				// folder entries use the technical name the loader reports.

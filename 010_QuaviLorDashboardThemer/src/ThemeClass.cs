@@ -287,17 +287,17 @@ namespace QuaviLor.Dashboard.Themer
                 // The form image is the only optional picture; every other image below must exist
                 // or the whole load fails.
                 if (File.Exists(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strFormImage))
-                    bmpFormImage = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strFormImage);
+                    bmpFormImage = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strFormImage));
 
                 // An empty file name builds the theme folder path itself, which Bitmap cannot
                 // open, so each of these elements is required.
-                bmpMainBackground = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strBackground);
-                bmpComponentBackground = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strComBg);
-                bmpComponentTitleBar = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strComTitle);
-                bmpComponentButtons = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strComButtons);
-                bmpSystemButtons = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strSysButtons);
-                bmpScrollButtons = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strScrollButtons);
-                bmpStartButtons = new Bitmap(Core.ThemesPath + "\\" + strTheme + "\\" + theTheme.strStartButton);
+                bmpMainBackground = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strBackground));
+                bmpComponentBackground = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strComBg));
+                bmpComponentTitleBar = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strComTitle));
+                bmpComponentButtons = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strComButtons));
+                bmpSystemButtons = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strSysButtons));
+                bmpScrollButtons = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strScrollButtons));
+                bmpStartButtons = new Bitmap(Path.Combine(Core.ThemesPath, strTheme, theTheme.strStartButton));
 
                 strFontName = theTheme.tfFont.strFontName; 
                 strTitleFontName = theTheme.tfTitle.strFontName; 

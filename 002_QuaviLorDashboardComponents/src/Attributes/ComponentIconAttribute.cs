@@ -23,7 +23,7 @@ namespace QuaviLor.Dashboard.Components.Attributes
             // both icons null.
             if(System.IO.Path.GetExtension(strIconFile) == ".bmp")
             {
-                bmpIcon = new Bitmap(Core.ImagesPath + "\\" + strIconFile);
+                bmpIcon = new Bitmap(System.IO.Path.Combine(Core.ImagesPath, strIconFile));
                 format = System.Drawing.Imaging.ImageFormat.Bmp;
             }
             else if (System.IO.Path.GetExtension(strIconFile) == ".ico")
@@ -34,17 +34,17 @@ namespace QuaviLor.Dashboard.Components.Attributes
             }
             else if (System.IO.Path.GetExtension(strIconFile) == ".png")
             {
-                bmpIcon = new Bitmap(Core.ImagesPath + "\\" + strIconFile);
+                bmpIcon = new Bitmap(System.IO.Path.Combine(Core.ImagesPath, strIconFile));
                 format = System.Drawing.Imaging.ImageFormat.Png;
             }
             else if (System.IO.Path.GetExtension(strIconFile) == ".gif")
             {
-                bmpIcon = new Bitmap(Core.ImagesPath + "\\" + strIconFile);
+                bmpIcon = new Bitmap(System.IO.Path.Combine(Core.ImagesPath, strIconFile));
                 format = System.Drawing.Imaging.ImageFormat.Gif;
             }
             else if (System.IO.Path.GetExtension(strIconFile) == ".jpg" | System.IO.Path.GetExtension(strIconFile) == ".jpeg")
             {
-                bmpIcon = new Bitmap(Core.ImagesPath + "\\" + strIconFile);
+                bmpIcon = new Bitmap(System.IO.Path.Combine(Core.ImagesPath, strIconFile));
                 format = System.Drawing.Imaging.ImageFormat.Jpeg;
             }
         }

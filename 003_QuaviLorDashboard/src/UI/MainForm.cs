@@ -366,7 +366,7 @@ namespace QuaviLor.Dashboard.UI
 			this.componentContainer3.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.componentContainer3.Location = new System.Drawing.Point(0, 40);
 			this.componentContainer3.Name = "componentContainer3";
-			this.componentContainer3.PinLocation = QuaviLor.Dashboard.PinLocation.Center;
+			this.componentContainer3.PinLocation = QuaviLor.Dashboard.PinLocation.None;
 			this.componentContainer3.Size = new System.Drawing.Size(156, 352);
 			this.componentContainer3.TabIndex = 8;
 			// 
@@ -375,7 +375,7 @@ namespace QuaviLor.Dashboard.UI
 			this.componentContainer2.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.componentContainer2.Location = new System.Drawing.Point(0, 400);
 			this.componentContainer2.Name = "componentContainer2";
-			this.componentContainer2.PinLocation = QuaviLor.Dashboard.PinLocation.Center;
+			this.componentContainer2.PinLocation = QuaviLor.Dashboard.PinLocation.None;
 			this.componentContainer2.Size = new System.Drawing.Size(156, 0);
 			this.componentContainer2.TabIndex = 6;
 			// 
@@ -384,7 +384,7 @@ namespace QuaviLor.Dashboard.UI
 			this.componentContainer1.Dock = System.Windows.Forms.DockStyle.Top;
 			this.componentContainer1.Location = new System.Drawing.Point(0, 24);
 			this.componentContainer1.Name = "componentContainer1";
-			this.componentContainer1.PinLocation = QuaviLor.Dashboard.PinLocation.Center;
+			this.componentContainer1.PinLocation = QuaviLor.Dashboard.PinLocation.None;
 			this.componentContainer1.Size = new System.Drawing.Size(156, 0);
 			this.componentContainer1.TabIndex = 5;
 			// 
@@ -482,9 +482,9 @@ namespace QuaviLor.Dashboard.UI
 			componentContainer2.MainSplash = mainSplash;
 			componentContainer3.MainSplash = mainSplash;
 
-			componentContainer1.PinLocation = PinLocation.TopLeft;
-			componentContainer2.PinLocation = PinLocation.BottomLeft;
-			componentContainer3.PinLocation = PinLocation.Center;
+			componentContainer1.PinLocation = PinLocation.Top;
+			componentContainer2.PinLocation = PinLocation.Bottom;
+			componentContainer3.PinLocation = PinLocation.None;
 
 			componentContainer1.LoadApp();
 			componentContainer2.LoadApp();
@@ -675,7 +675,7 @@ namespace QuaviLor.Dashboard.UI
 			this.Close();
 		}
 
-		private void menuItem6_Click(object sender, System.EventArgs e)
+		internal void menuItem6_Click(object sender, System.EventArgs e)
 		{
 			// If it's on the right move to the left, vice versa
 			if(Core.Preferences.ScreenSide.ToString() == "Right")
@@ -968,14 +968,14 @@ namespace QuaviLor.Dashboard.UI
 			}
 		}
 
-		private void MainForm_Deactivate(object sender, System.EventArgs e)
+		internal void MainForm_Deactivate(object sender, System.EventArgs e)
 		{
 			// Auto-hide counts 5 s, the timer interval, from losing focus. Activation cancels it.
 			if(bAutoHide)
 				timer1.Start();
 		}
 
-		private void MainForm_Activated(object sender, System.EventArgs e)
+		internal void MainForm_Activated(object sender, System.EventArgs e)
 		{
 			timer1.Stop();
 		}
@@ -1016,7 +1016,7 @@ namespace QuaviLor.Dashboard.UI
 			UndockAppBar();
 		}
 
-		private void hideIcon_Click(object sender, System.EventArgs e)
+		internal void hideIcon_Click(object sender, System.EventArgs e)
 		{
 			this.Show();
 			hideIcon.Remove();

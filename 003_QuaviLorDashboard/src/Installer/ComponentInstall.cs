@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using QuaviLor.Dashboard.PimsxmlCreator;
+using QuaviLor.Dashboard.UI;
+
+namespace QuaviLor.Dashboard.Installer
+{
+    /// <summary>
+    /// Installs a component package (.pimsxml) and tells the running main window how it went,
+    /// with the messages MainForm.WndProc handles.
+    /// </summary>
+    public static class ComponentInstall
+    {
+        /// <summary>
+        /// The package being installed; a restart retries it with /tryagaininstall.
+        /// </summary>
+        public static string InstallingComponent = "";
+
+        /// <summary>
+        /// Writes the package's files into the Components and Images folders, the .extra marker
+        /// of its main file, and a preferences entry at the end unless its main file is listed
+        /// already. Returns the message that was sent: 1024 done, 1025 a file in use, 1026
+        /// failed.
+        /// </summary>
+        public static int Install(string strPackage)
+        {
+            InstallingComponent = strPackage;
+            int nMessage = 1024;
+            int nRestart = 0;
+            try
+            {
+                Pimsxml package = new Pimsxml();
+                package.Deserialize(strPackage);
+
+                // A loaded assembly cannot be overwritten while the program runs.
+                string strMainPath = Path.Combine(Core.ComponentsPath, package.MainFile);
+                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+                    if (!(asm is System.Reflection.Emit.AssemblyBuilder) && asm.Location == strMainPath)
+                        throw new IOException(package.MainFile + " is in use.");
+
+                PrefsComponent component = new PrefsComponent(package.ComponentName, package.MainFile, PinLocation.None, false);
+                for (int i = 0; i < package.NumberOfFiles; i++)
+                {
+                    DependencyFolder folder = package.GetFileFolder(i) == "Images" ? DependencyFolder.Images : DependencyFolder.Components;
+                    string strFolder = folder == DependencyFolder.Images ? Core.ImagesPath : Core.ComponentsPath;
+                    package.SaveFile(Path.Combine(strFolder, package.GetFileName(i)), i);
+                    component.AddDependency(package.GetFileName(i), folder);
+                }
+                File.Create(strMainPath + ".extra").Close();
+
+                if (Core.Preferences.FindComponentByFileName(package.MainFile) == null)
+                {
+                    Core.Preferences.AddComponent(component);
+                    Core.SerializePrefs();
+                }
+                if (package.RestartRequired)
+                    nRestart = 1;
+            }
+            catch (IOException)
+            {
+                nMessage = 1025;
+            }
+            catch (Exception)
+            {
+                nMessage = 1026;
+            }
+
+            foreach (Form form in Application.OpenForms)
+                if (form is MainForm)
+                    MainForm.SendMessage(form.Handle.ToInt32(), nMessage, 0, nRestart);
+            return nMessage;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+# Codename: Dashboard, built for net48 with the dotnet SDK and run under Mono (see README.md).
+NUGET ?= $(HOME)/.nuget/packages
+XUNIT_CONSOLE = $(NUGET)/xunit.runner.console/2.9.3/tools/net48
+PREFS_PORT = 8642
+REPO_PORT = 8643
+export MONO_IOMAP = all
+XVFB = xvfb-run -a -s "-screen 0 1280x1024x24"
+
+.PHONY: build test run
+
+build:
+	dotnet build dashboard.csproj -nologo -v q
+	gcc -shared -fPIC -o out/libwin32stub.so stubs/win32/win32.c
+
+test: build
+	dotnet build tests/tests.csproj -nologo -v q
+	cp $(XUNIT_CONSOLE)/xunit.* tests/bin/
+	cd tests/bin && data=$$(mktemp -d) && mkdir -p $$data/config $$data/registry && \
+	  XDG_CONFIG_HOME=$$data/config MONO_REGISTRY_PATH=$$data/registry \
+	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noshadow
+
+run: build
+	dotnet build stubs/PrefsService/PrefsService.csproj -nologo -v q
+	dotnet build examples/PackComponent/PackComponent.csproj -nologo -v q
+	mkdir -p out/repository
+	mono examples/PackComponent/bin/PackComponent.exe tests/SampleComponent/SampleComponent.pxp out/repository/SampleComponent.pimsxml
+	echo SampleComponent.pimsxml > out/repository/components.txt
+	mono stubs/PrefsService/bin/PrefsService.exe $(PREFS_PORT) & \
+	cd out/repository && python3 -m http.server $(REPO_PORT) --bind 127.0.0.1 & \
+	if [ -n "$$DISPLAY" ]; then mono out/dashboard.exe; else $(XVFB) mono out/dashboard.exe; fi; \
+	kill %1 %2

@@ -1,0 +1,66 @@
+/*
+ * Stand-in for the Windows calls that Mono lacks (user32, advapi32, kernel32, powrprof),
+ * mapped onto this library by the <dllmap> entries of dashboard.exe.config. Each call says on
+ * stderr what Windows would have done and answers success; SendMessage delivers nothing.
+ */
+#include <stdio.h>
+
+int SendMessage(int hWnd, int nMsg, int wParam, int lParam)
+{
+	fprintf(stderr, "win32 stand-in: SendMessage(%d, %d, %d, %d) not delivered\n", hWnd, nMsg, wParam, lParam);
+	return 0;
+}
+
+int ExitWindowsEx(int nFlags, unsigned int nReason)
+{
+	const char *what = (nFlags & 0x2) ? "restart the computer" : (nFlags & 0x1) ? "shut down the computer" : "log the user off";
+	fprintf(stderr, "win32 stand-in: ExitWindowsEx(0x%x, 0x%x): Windows would %s\n", nFlags, nReason, what);
+	fflush(stderr);
+	return 1;
+}
+
+int AnimateWindow(void *hWnd, int nTime, int nFlags)
+{
+	fprintf(stderr, "win32 stand-in: AnimateWindow(0x%x) over %d ms\n", nFlags, nTime);
+	return 1;
+}
+
+void *GetCurrentProcess(void)
+{
+	return (void *)-1;
+}
+
+int OpenProcessToken(void *hProcess, int nAccess, void **phToken)
+{
+	*phToken = (void *)1;
+	return 1;
+}
+
+int LookupPrivilegeValue(const char *host, const char *name, long long *pLuid)
+{
+	*pLuid = 19;
+	return 1;
+}
+
+int AdjustTokenPrivileges(void *hToken, int bDisableAll, void *pNewState, int nLength, void *pPrevious, void *pReturnLength)
+{
+	fprintf(stderr, "win32 stand-in: AdjustTokenPrivileges: the shutdown privilege enabled\n");
+	return 1;
+}
+
+int SetSuspendState(int bHibernate, int bForceCritical, int bDisableWakeEvent)
+{
+	fprintf(stderr, "win32 stand-in: SetSuspendState(%d, %d, %d): Windows would %s\n", bHibernate, bForceCritical, bDisableWakeEvent, bHibernate ? "hibernate" : "stand by");
+	fflush(stderr);
+	return 1;
+}
+
+int IsPwrHibernateAllowed(void)
+{
+	return 1;
+}
+
+int IsPwrSuspendAllowed(void)
+{
+	return 1;
+}

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using QuaviLor.Dashboard;
+using QuaviLor.Dashboard.Components;
+using QuaviLor.Dashboard.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Test helper: a fresh data folder for each test (Mono's ApplicationData follows
+    /// XDG_CONFIG_HOME), the sample component installed under given names, the bar opened as
+    /// the start opens it, and dialogs answered as a user would.
+    /// </summary>
+    public class Sandbox : IDisposable
+    {
+        public static readonly string Bin = Path.GetDirectoryName(typeof(Sandbox).Assembly.Location);
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "dashboard-test-" + Guid.NewGuid().ToString("N"));
+        public readonly List<string> Dialogs = new List<string>();
+        private Timer answerer = new Timer();
+        private Func<Form, DialogResult?> answer = delegate(Form form) { return DialogResult.OK; };
+
+        public Sandbox()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Root);
+            Program.PrepareFolders();
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\QuaviLor Productions", false);
+            ComponentWrangler._components.Clear();
+            ComponentWrangler.currentTheme = null;
+            Core.DeserializePrefs();
+            answerer.Interval = 50;
+            answerer.Tick += delegate { AnswerDialogs(); };
+            answerer.Start();
+        }
+
+        /// <summary>
+        /// Each modal dialog that opens is noted by its caption and closed with what the
+        /// handler returns for it (OK unless the test says otherwise; null leaves it open).
+        /// </summary>
+        public void Answer(Func<Form, DialogResult?> handler)
+        {
+            answer = handler;
+        }
+
+        private void AnswerDialogs()
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (!form.Modal || !form.Visible || form.Tag as string == "answered")
+                    continue;
+                DialogResult? result = answer(form);
+                if (result == null)
+                    continue;
+                Dialogs.Add(form.Text);
+                form.Tag = "answered";
+                form.DialogResult = result.Value;
+            }
+        }
+
+        public static IEnumerable<Form> OpenForms()
+        {
+            List<Form> forms = new List<Form>();
+            foreach (Form form in Application.OpenForms)
+                forms.Add(form);
+            return forms;
+        }
+
+        /// <summary>
+        /// Copies the sample component in as Components/name.dll and lists it in prefs.xml.
+        /// </summary>
+        public void AddComponent(string name, PinLocation location)
+        {
+            File.Copy(Path.Combine(Bin, "SampleComponent.dll"), Path.Combine(Core.ComponentsPath, name + ".dll"), true);
+            Core.Preferences.AddComponent(name, name + ".dll", location, false);
+            Core.SerializePrefs();
+        }
+
+        public MainForm OpenBar()
+        {
+            MainForm bar = new MainForm(new SplashScreen());
+            bar.Show();
+            Pump(300);
+            return bar;
+        }
+
+        /// <summary>
+        /// Lets the message loop run for a while, as a user waiting would.
+        /// </summary>
+        public static void Pump(int milliseconds)
+        {
+            DateTime until = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        public static IComponentInterface Component(string name)
+        {
+            foreach (IComponentInterface comp in ComponentWrangler._components)
+                if (comp.ComponentMainFile == name + ".dll")
+                    return comp;
+            return null;
+        }
+
+        public static object Get(object obj, string name)
+        {
+            Type type = obj.GetType();
+            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+            if (field != null)
+                return field.GetValue(obj);
+            return type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj, null);
+        }
+
+        /// <summary>
+        /// Calls a private handler of a form, such as a button's click.
+        /// </summary>
+        public static object Call(object obj, string name, params object[] args)
+        {
+            return obj.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).Invoke(obj, args);
+        }
+
+        public static void Click(object form, string handler)
+        {
+            Call(form, handler, form, EventArgs.Empty);
+        }
+
+        public void Dispose()
+        {
+            answerer.Stop();
+            foreach (Form form in OpenForms())
+                if (!form.IsDisposed)
+                    form.Dispose();
+            ComponentWrangler._components.Clear();
+        }
+
+        [DllImport("libc")] private static extern int dup(int fd);
+        [DllImport("libc")] private static extern int dup2(int oldfd, int newfd);
+        [DllImport("libc")] private static extern int open(string path, int flags, int mode);
+        [DllImport("libc")] private static extern int close(int fd);
+
+        /// <summary>
+        /// What the win32 stand-in says on stderr while the action runs.
+        /// </summary>
+        public static string NativeStderr(Action action)
+        {
+            string file = Path.GetTempFileName();
+            int saved = dup(2);
+            int fd = open(file, 0x241, 420);
+            dup2(fd, 2);
+            close(fd);
+            try { action(); }
+            finally { dup2(saved, 2); close(saved); }
+            return File.ReadAllText(file);
+        }
+    }
+}
