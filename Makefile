@@ -3,6 +3,7 @@ NUGET ?= $(HOME)/.nuget/packages
 XUNIT_CONSOLE = $(NUGET)/xunit.runner.console/2.9.3/tools/net48
 PREFS_PORT = 8642
 REPO_PORT = 8643
+TEST_PREFS_PORT = 8652
 export MONO_IOMAP = all
 XVFB = xvfb-run -a -s "-screen 0 1280x1024x24"
 
@@ -13,13 +14,17 @@ build:
 	gcc -shared -fPIC -o out/libwin32stub.so stubs/win32/win32.c
 
 test: build
+	dotnet build stubs/PrefsService/PrefsService.csproj -nologo -v q
 	dotnet build tests/tests.csproj -nologo -v q
 	cp $(XUNIT_CONSOLE)/xunit.* tests/bin/
+	mono stubs/PrefsService/bin/PrefsService.exe $(TEST_PREFS_PORT) & service=$$!; \
 	cd tests/bin && data=$$(mktemp -d) && mkdir -p $$data/config $$data/registry && \
 	  XDG_CONFIG_HOME=$$data/config MONO_REGISTRY_PATH=$$data/registry \
-	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noshadow
+	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noshadow; \
+	status=$$?; kill $$service; exit $$status
 
 run: build
+	dotnet build tests/SampleComponent/SampleComponent.csproj -nologo -v q
 	dotnet build stubs/PrefsService/PrefsService.csproj -nologo -v q
 	dotnet build examples/PackComponent/PackComponent.csproj -nologo -v q
 	mkdir -p out/repository

@@ -204,15 +204,6 @@ namespace QuaviLor.Dashboard
             LayoutComponents();
         }
 
-        /// <summary>
-        /// A component that is removed or disposed leaves no gap.
-        /// </summary>
-        protected override void OnControlRemoved(ControlEventArgs e)
-        {
-            base.OnControlRemoved(e);
-            LayoutComponents();
-        }
-
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
@@ -259,6 +250,7 @@ namespace QuaviLor.Dashboard
         public void RemoveSingleComponent(Guid componentTag)
         {
             ComponentWrangler.RemoveSingleComponent(componentTag);
+            LayoutComponents();
         }
 
         /// <summary>

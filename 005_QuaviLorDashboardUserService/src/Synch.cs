@@ -116,10 +116,12 @@ namespace QuaviLor.Dashboard.UserService
                     fstr.Close();
                     //Before sending, encrypt the prefs files using the local password as the 256-bit encryption key
                     //IV and salt should be the same on both sides, so it's set here on the client
-                    Byte[] key = System.Text.Encoding.UTF8.GetBytes(password);
+                    //The 256-bit key and the IV are derived from the password, with these bytes as the salt
                     Byte[] IV = new Byte[] { 1, 160, 176, 102, 18, 37 };
+                    PasswordDeriveBytes pdb = new PasswordDeriveBytes(password, IV);
+                    Byte[] key = pdb.GetBytes(32);
                     RijndaelManaged rmSym = new RijndaelManaged();
-                    ICryptoTransform encryptor = rmSym.CreateEncryptor(key, IV);
+                    ICryptoTransform encryptor = rmSym.CreateEncryptor(key, pdb.GetBytes(16));
                     MemoryStream msOut = new MemoryStream();
                     CryptoStream csOut = new CryptoStream(msOut, encryptor, CryptoStreamMode.Write);
                     csOut.Write(encFileData, 0, encFileData.Length);
@@ -256,17 +258,18 @@ namespace QuaviLor.Dashboard.UserService
                 {
                     //Decrypt component prefs files using the local password as the 256-bit decryption key
                     //IV and salt should be the same on both sides, so it's set here on the client
-                    Byte[] key = System.Text.Encoding.UTF8.GetBytes(password);
                     Byte[] IV = new Byte[] { 1, 160, 176, 102, 18, 37 };
+                    PasswordDeriveBytes pdb = new PasswordDeriveBytes(password, IV);
+                    Byte[] key = pdb.GetBytes(32);
                     RijndaelManaged rmSym = new RijndaelManaged();
-                    ICryptoTransform decryptor = rmSym.CreateDecryptor(key, IV);
+                    ICryptoTransform decryptor = rmSym.CreateDecryptor(key, pdb.GetBytes(16));
                     MemoryStream inMs = new MemoryStream(componentData[i].PrefsData);
                     CryptoStream csIn = new CryptoStream(inMs, decryptor, CryptoStreamMode.Read);
                     byte[] outData = new byte[componentData[i].PrefsData.Length];
-                    csIn.Read(outData, 0, outData.Length);
+                    int nDecrypted = csIn.Read(outData, 0, outData.Length);
                     string path = Core.ComponentPrefsPath + "\\" + componentData[i].PrefsFileName;
                     fs = new FileStream(path, FileMode.Create, FileAccess.Write);
-                    fs.Write(outData, 0, outData.Length);
+                    fs.Write(outData, 0, nDecrypted);
                     fs.Close();
                 }
 

@@ -15,6 +15,7 @@ namespace Sample
     /// </summary>
     [ComponentTitle("Sample Component")]
     [InitialHeight(80)]
+    [ComponentIcon("SampleComponent.png")]
     public class SampleComponent : UserControl, IComponentInterface
     {
         private Guid guidTag = Guid.NewGuid();

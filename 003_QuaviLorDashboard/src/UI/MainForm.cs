@@ -645,6 +645,7 @@ namespace QuaviLor.Dashboard.UI
 			// CheckPreferences reloads bAutoHide from the saved preferences, so the saved value is
 			// not restored here.
 			CheckPreferences();
+			OrderReinit();
 		}
 
 		private void menuItem5_Click(object sender, System.EventArgs e)
