@@ -14,21 +14,22 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Test helper: a fresh data folder for each test (Mono's ApplicationData follows
-    /// XDG_CONFIG_HOME), the sample component installed under given names, the bar opened as
-    /// the start opens it, and dialogs answered as a user would.
+    /// Test helper: the data folder (Mono's ApplicationData, at XDG_CONFIG_HOME) made anew for
+    /// each test, the sample component installed under given names, the bar opened as the
+    /// start opens it, and dialogs answered as a user would.
     /// </summary>
     public class Sandbox : IDisposable
     {
         public static readonly string Bin = Path.GetDirectoryName(typeof(Sandbox).Assembly.Location);
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "dashboard-test-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Dialogs = new List<string>();
         private Timer answerer = new Timer();
         private Func<Form, DialogResult?> answer = delegate(Form form) { return DialogResult.OK; };
 
         public Sandbox()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Root);
+            // One folder for the whole run: a component DLL loaded once keeps its first path.
+            if (Directory.Exists(Core.AppDataPath))
+                Directory.Delete(Core.AppDataPath, true);
             Program.PrepareFolders();
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\QuaviLor Productions", false);
             ComponentWrangler._components.Clear();
@@ -139,6 +140,38 @@ namespace Tests
                 if (!form.IsDisposed)
                     form.Dispose();
             ComponentWrangler._components.Clear();
+        }
+
+        /// <summary>
+        /// Runs the action and gives the command line of the dashboard.exe it started, which is
+        /// then ended: past its expiry date it would only wait at its notice.
+        /// </summary>
+        public static string StartedDashboard(Action action)
+        {
+            List<int> before = new List<int>(DashboardProcesses().Keys);
+            action();
+            for (int i = 0; i < 100; i++, System.Threading.Thread.Sleep(50))
+                foreach (KeyValuePair<int, string> process in DashboardProcesses())
+                    if (!before.Contains(process.Key))
+                    {
+                        System.Diagnostics.Process.GetProcessById(process.Key).Kill();
+                        return process.Value;
+                    }
+            return null;
+        }
+
+        private static Dictionary<int, string> DashboardProcesses()
+        {
+            Dictionary<int, string> processes = new Dictionary<int, string>();
+            foreach (string strProcess in Directory.GetDirectories("/proc"))
+                try
+                {
+                    string strCommandLine = File.ReadAllText(Path.Combine(strProcess, "cmdline")).Replace('\0', ' ');
+                    if (strCommandLine.Contains("dashboard.exe"))
+                        processes[Convert.ToInt32(Path.GetFileName(strProcess))] = strCommandLine;
+                }
+                catch (Exception) { }
+            return processes;
         }
 
         [DllImport("libc")] private static extern int dup(int fd);

@@ -65,7 +65,7 @@ namespace QuaviLor.Dashboard
 		/// <summary>
 		/// Waits until the other running instance, the one that restarted, has ended.
 		/// </summary>
-		private static void WaitForOldInstance()
+		internal static void WaitForOldInstance()
 		{
 			Process current = Process.GetCurrentProcess();
 			foreach(Process process in Process.GetProcessesByName(current.ProcessName))

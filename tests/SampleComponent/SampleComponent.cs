@@ -11,7 +11,7 @@ namespace Sample
     /// <summary>
     /// A small plug-in component: a themed title bar with a minimise/maximise button. It keeps
     /// its height in ComponentPrefs across runs, shows a ComponentForm as its preferences,
-    /// accepts the message "Hello" and records what the host tells it.
+    /// accepts the message "Hello", fails on "Throw" and records what the host tells it.
     /// </summary>
     [ComponentTitle("Sample Component")]
     [InitialHeight(80)]
@@ -122,6 +122,8 @@ namespace Sample
         public ComponentMessageResult ReceiveMessage(string ComponentClass, ComponentMessage message)
         {
             LastMessage = ComponentClass + ":" + message.Title;
+            if (message.Title == "Throw")
+                throw new InvalidOperationException("The sample component failed.");
             return message.Title == "Hello" ? ComponentMessageResult.Accepted : ComponentMessageResult.NotAcceptedUnknownMessage;
         }
 
