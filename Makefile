@@ -17,10 +17,11 @@ test: build
 	dotnet build stubs/PrefsService/PrefsService.csproj -nologo -v q
 	dotnet build tests/tests.csproj -nologo -v q
 	cp $(XUNIT_CONSOLE)/xunit.* tests/bin/
+	cp tests/bin/tests.dll.config tests/bin/xunit.console.exe.config
 	mono stubs/PrefsService/bin/PrefsService.exe $(TEST_PREFS_PORT) & service=$$!; \
 	cd tests/bin && data=$$(mktemp -d) && mkdir -p $$data/config $$data/registry && \
 	  XDG_CONFIG_HOME=$$data/config MONO_REGISTRY_PATH=$$data/registry \
-	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noshadow; \
+	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noappdomain; \
 	status=$$?; kill $$service; exit $$status
 
 run: build

@@ -23,6 +23,7 @@ namespace Tests
         public static readonly string Bin = Path.GetDirectoryName(typeof(Sandbox).Assembly.Location);
         public readonly List<string> Dialogs = new List<string>();
         private Timer answerer = new Timer();
+        private List<Form> answered = new List<Form>();
         private Func<Form, DialogResult?> answer = delegate(Form form) { return DialogResult.OK; };
 
         public Sandbox()
@@ -53,13 +54,16 @@ namespace Tests
         {
             foreach (Form form in OpenForms())
             {
-                if (!form.Modal || !form.Visible || form.Tag as string == "answered")
+                if (!form.Modal || !form.Visible || answered.Contains(form))
                     continue;
                 DialogResult? result = answer(form);
                 if (result == null)
                     continue;
                 Dialogs.Add(form.Text);
-                form.Tag = "answered";
+                // Mono keeps the result of a dialog shown before: it is cleared first.
+                answered.Add(form);
+                form.VisibleChanged += delegate { if (!form.Visible) answered.Remove(form); };
+                form.DialogResult = DialogResult.None;
                 form.DialogResult = result.Value;
             }
         }
@@ -73,11 +77,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// Copies the sample component in as Components/name.dll and lists it in prefs.xml.
+        /// Copies the sample component in as Components/name.dll, with the installer's .extra
+        /// marker, and lists it in prefs.xml.
         /// </summary>
         public void AddComponent(string name, PinLocation location)
         {
             File.Copy(Path.Combine(Bin, "SampleComponent.dll"), Path.Combine(Core.ComponentsPath, name + ".dll"), true);
+            File.Create(Path.Combine(Core.ComponentsPath, name + ".dll.extra")).Close();
             Core.Preferences.AddComponent(name, name + ".dll", location, false);
             Core.SerializePrefs();
         }

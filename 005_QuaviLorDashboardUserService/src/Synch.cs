@@ -38,7 +38,7 @@ namespace QuaviLor.Dashboard.UserService
             ReturnValue rv = ReturnValue.UnknownError;
 
             SignupForm frmSignup = new SignupForm();
-            while (rv == ReturnValue.UnknownError)
+            while (rv == ReturnValue.UnknownError || rv == ReturnValue.UserAlreadyExists)
             {
                 DialogResult result = frmSignup.ShowDialog();
                 if (result == DialogResult.Cancel)

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
+using QuaviLor.Dashboard.Components;
 using QuaviLor.Dashboard.PimsxmlCreator;
 using QuaviLor.Dashboard.UI;
 
@@ -34,10 +34,9 @@ namespace QuaviLor.Dashboard.Installer
                 Pimsxml package = new Pimsxml();
                 package.Deserialize(strPackage);
 
-                // A loaded assembly cannot be overwritten while the program runs.
-                string strMainPath = Path.Combine(Core.ComponentsPath, package.MainFile);
-                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-                    if (!(asm is System.Reflection.Emit.AssemblyBuilder) && asm.Location == strMainPath)
+                // The main file of a loaded component cannot be overwritten while the bar runs.
+                foreach (IComponentInterface loaded in ComponentWrangler._components)
+                    if (loaded.ComponentMainFile == package.MainFile)
                         throw new IOException(package.MainFile + " is in use.");
 
                 PrefsComponent component = new PrefsComponent(package.ComponentName, package.MainFile, PinLocation.None, false);
@@ -48,7 +47,7 @@ namespace QuaviLor.Dashboard.Installer
                     package.SaveFile(Path.Combine(strFolder, package.GetFileName(i)), i);
                     component.AddDependency(package.GetFileName(i), folder);
                 }
-                File.Create(strMainPath + ".extra").Close();
+                File.Create(Path.Combine(Core.ComponentsPath, package.MainFile + ".extra")).Close();
 
                 if (Core.Preferences.FindComponentByFileName(package.MainFile) == null)
                 {

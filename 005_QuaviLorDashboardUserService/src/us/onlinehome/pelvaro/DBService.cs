@@ -17,8 +17,11 @@ namespace QuaviLor.Dashboard.UserService.us.onlinehome.pelvaro {
     public class DBService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public DBService() {
-            this.Url = ConfigurationManager.AppSettings["PrefsServiceUrl"];
-            if ((this.Url == null)) {
+            string urlSetting = ConfigurationManager.AppSettings["PrefsServiceUrl"];
+            if ((urlSetting != null)) {
+                this.Url = urlSetting;
+            }
+            else {
                 this.Url = "http://www.prefs-service.example/DashboardPrefsService/DBService.asmx";
             }
         }
