@@ -16,6 +16,8 @@ namespace Sample
     [ComponentTitle("Sample Component")]
     [InitialHeight(80)]
     [ComponentIcon("SampleComponent.png")]
+    [InstallCategory("Samples")]
+    [RestartRequiredOnInstall]
     public class SampleComponent : UserControl, IComponentInterface
     {
         private Guid guidTag = Guid.NewGuid();
