@@ -142,6 +142,7 @@ namespace Tests
         public void Dispose()
         {
             answerer.Stop();
+            Pump(50);
             foreach (Form form in OpenForms())
                 if (!form.IsDisposed)
                     form.Dispose();

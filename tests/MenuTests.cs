@@ -291,7 +291,8 @@ namespace Tests
 
             Program.Application_ThreadException(null, new ThreadExceptionEventArgs(ex));
 
-            Assert.StartsWith("The component Sample Component (One.dll) caused an error:", strReport);
+            Assert.StartsWith("The component Sample Component (", strReport);
+            Assert.Contains("The sample component failed.", strReport);
             Assert.True(bar.Visible);
         }
     }

@@ -40,6 +40,7 @@ namespace PrefsService
                 result.InnerText = Answer(call, answer);
 
                 context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.KeepAlive = false;
                 byte[] body = Encoding.UTF8.GetBytes(response.OuterXml);
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
