@@ -31,7 +31,7 @@ run: build
 	mkdir -p out/repository
 	mono examples/PackComponent/bin/PackComponent.exe tests/SampleComponent/SampleComponent.pxp out/repository/SampleComponent.pimsxml
 	echo SampleComponent.pimsxml > out/repository/components.txt
-	mono stubs/PrefsService/bin/PrefsService.exe $(PREFS_PORT) & \
-	cd out/repository && python3 -m http.server $(REPO_PORT) --bind 127.0.0.1 & \
+	mono stubs/PrefsService/bin/PrefsService.exe $(PREFS_PORT) & service=$$!; \
+	(cd out/repository && exec python3 -m http.server $(REPO_PORT) --bind 127.0.0.1) & repository=$$!; \
 	if [ -n "$$DISPLAY" ]; then mono out/dashboard.exe; else $(XVFB) mono out/dashboard.exe; fi; \
-	kill %1 %2
+	kill $$service $$repository

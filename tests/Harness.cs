@@ -35,6 +35,7 @@ namespace Tests
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\QuaviLor Productions", false);
             ComponentWrangler._components.Clear();
             ComponentWrangler.currentTheme = null;
+            QuaviLor.Dashboard.Installer.ComponentInstall.InstallingComponent = "";
             Core.DeserializePrefs();
             answerer.Interval = 50;
             answerer.Tick += delegate { AnswerDialogs(); };

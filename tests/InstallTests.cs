@@ -106,11 +106,13 @@ namespace Tests
         }
 
         [Fact]
-        public void APackageWhoseMainFileIsInUseGives1025AndTheBarRestartsToTryAgain()
+        public void APackageWhoseMainFileIsInUseGives1025AndTheBarRestartsToTryAgainButAMouseEnterDoesNot()
         {
             box.AddComponent("Busy", PinLocation.None);
             MainForm bar = box.OpenBar();
             string strPackage = Package("Busy");
+            Send(bar, 1025, 0);
+            Assert.False(bar.IsDisposed);
 
             Assert.Equal(1025, ComponentInstall.Install(strPackage));
             string strRestart = Sandbox.StartedDashboard(delegate { Send(bar, 1025, 0); });

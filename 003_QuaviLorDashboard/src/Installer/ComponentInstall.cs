@@ -14,7 +14,8 @@ namespace QuaviLor.Dashboard.Installer
     public static class ComponentInstall
     {
         /// <summary>
-        /// The package being installed; a restart retries it with /tryagaininstall.
+        /// The package whose install found a file in use; a restart retries it with
+        /// /tryagaininstall.
         /// </summary>
         public static string InstallingComponent = "";
 
@@ -26,7 +27,6 @@ namespace QuaviLor.Dashboard.Installer
         /// </summary>
         public static int Install(string strPackage)
         {
-            InstallingComponent = strPackage;
             int nMessage = 1024;
             int nRestart = 0;
             try
@@ -60,6 +60,7 @@ namespace QuaviLor.Dashboard.Installer
             catch (IOException)
             {
                 nMessage = 1025;
+                InstallingComponent = strPackage;
             }
             catch (Exception)
             {

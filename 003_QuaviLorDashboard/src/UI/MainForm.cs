@@ -193,6 +193,10 @@ namespace QuaviLor.Dashboard.UI
 				// The component is already loaded, so the app relaunches with "/tryagaininstall"
 				// and the pending component name so that the install can be retried after restart.
 				case 1025:
+					// Mono also sends 1025 (its WM_MOUSE_ENTER): only an install that found its
+					// file in use names a package here.
+					if(ComponentInstall.InstallingComponent == "")
+						break;
 					MessageBox.Show("That component is already installed and is in use. Codename: Dashboard must restart to install the component.", "Restart Required", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					Process.Start(Core.ApplicationPath, "/tryagaininstall "+ComponentInstall.InstallingComponent);
 					this.Close();
