@@ -30,7 +30,7 @@ namespace Tests
         /// Packs the sample component as name.dll, with its icon for the Images folder, into
         /// the repository, and lists it in components.txt.
         /// </summary>
-        private string Package(string name)
+        private string Package(string name, bool bRestart = false)
         {
             Directory.CreateDirectory(repository);
             string strDll = Path.Combine(repository, name + ".dll");
@@ -40,6 +40,7 @@ namespace Tests
             package.Publisher = "Tests";
             package.Description = "The sample as " + name;
             package.MainFile = name + ".dll";
+            package.RestartRequired = bRestart;
             package.AddFile(strDll);
             package.AddFile(Path.Combine(Sandbox.Bin, "SampleComponent.png"), "Images");
             string strPackage = Path.Combine(repository, name + ".pimsxml");
@@ -66,11 +67,17 @@ namespace Tests
             {
                 if (!(form is RepoForm))
                     return DialogResult.OK;
+                if (listed.Count > 0)
+                    return null;
                 foreach (ListViewItem item in ((ListView)Sandbox.Get(form, "lvComponents")).Items)
                     listed.Add(item.SubItems[0].Text + "|" + item.SubItems[1].Text + "|" + item.SubItems[2].Text);
                 ((ListView)Sandbox.Get(form, "lvComponents")).Items[0].Selected = true;
-                Sandbox.Click(form, "btnInstall_Click");
-                return DialogResult.OK;
+                form.BeginInvoke(new MethodInvoker(delegate
+                {
+                    Sandbox.Click(form, "btnInstall_Click");
+                    form.DialogResult = DialogResult.OK;
+                }));
+                return null;
             });
 
             Sandbox.Click(bar, "menuItem1_Click");
@@ -83,21 +90,18 @@ namespace Tests
             Assert.Equal("Fresh.dll", entry.ComponentMainFile);
             Assert.Equal(DependencyFolder.Images, entry.FindDependency("SampleComponent.png").Folder);
             Assert.Equal(DependencyFolder.Components, entry.FindDependency("Fresh.dll").Folder);
-
-            Send(bar, 1024, 0);
-
             Assert.Same(Sandbox.Get(bar, "componentContainer3"), ((Control)Sandbox.Component("Fresh")).Parent);
-            Assert.Equal(new string[] { "Get New Components", "Install Done" }, box.Dialogs.ToArray());
+            Assert.Equal(new string[] { "Install Done" }, box.Dialogs.ToArray());
         }
 
         [Fact]
         public void AnInstallThatNeedsARestartRestartsWithWaitforitAndRecordsIgnoreRemoting()
         {
             MainForm bar = box.OpenBar();
-            Assert.Equal(1024, ComponentInstall.Install(Package("Fresh")));
             Core.Preferences.UseRemotePrefs = true;
+            string strPackage = Package("Fresh", true);
 
-            string strRestart = Sandbox.StartedDashboard(delegate { Send(bar, 1024, 1); });
+            string strRestart = Sandbox.StartedDashboard(delegate { ComponentInstall.Install(strPackage); });
 
             Assert.EndsWith("dashboard.exe /waitforit ", strRestart);
             Assert.True(bar.IsDisposed);
@@ -114,8 +118,7 @@ namespace Tests
             Send(bar, 1025, 0);
             Assert.False(bar.IsDisposed);
 
-            Assert.Equal(1025, ComponentInstall.Install(strPackage));
-            string strRestart = Sandbox.StartedDashboard(delegate { Send(bar, 1025, 0); });
+            string strRestart = Sandbox.StartedDashboard(delegate { ComponentInstall.Install(strPackage); });
 
             Assert.EndsWith("dashboard.exe /tryagaininstall " + strPackage + " ", strRestart);
             Assert.True(bar.IsDisposed);
@@ -150,8 +153,7 @@ namespace Tests
             string strFile = Path.Combine(Core.AppDataPath, "notes.pimsxml");
             File.WriteAllText(strFile, "not a package");
 
-            Assert.Equal(1026, ComponentInstall.Install(strFile));
-            Send(bar, 1026, 0);
+            ComponentInstall.Install(strFile);
 
             Assert.Equal(0, Core.Preferences.Count);
             Assert.Equal(new string[] { "Dashboard Failure" }, box.Dialogs.ToArray());

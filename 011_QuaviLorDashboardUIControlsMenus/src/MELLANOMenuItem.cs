@@ -32,6 +32,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         public MELLANOMenuItem()
         {
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
         }
 
         public MELLANOMenuItem(ISNPMenuBase parent, MenuItem baseItem)
@@ -41,6 +42,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
             this.baseItem = baseItem;
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = baseItem.Text;
         }
 
@@ -54,6 +56,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             bmpImage = (Bitmap)Img;
         }
@@ -70,6 +73,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             bmpImage = (Bitmap)Img;
             Click += e;
@@ -85,6 +89,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             icoIcon = Ico;
         }
@@ -101,6 +106,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             icoIcon = Ico;
             Click += e;
@@ -117,6 +123,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             Click += e;
         }
@@ -130,6 +137,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
         }
 
@@ -143,10 +151,19 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             menuParent = parent;
             OwnerDraw = true;
+            MeasureItem += new MeasureItemEventHandler(MeasureItemHandled);
             strText = Text;
             bTopLevel = TopLevel;
         }
 
+
+        /// <summary>
+        /// Mono measures an owner-drawn item through OnMeasureItem only when MeasureItem has a
+        /// handler; this one leaves the measuring to OnMeasureItem.
+        /// </summary>
+        private void MeasureItemHandled(object sender, MeasureItemEventArgs e)
+        {
+        }
 
         // Protected OwnerDraw methods
         /// <summary>

@@ -22,10 +22,10 @@ namespace QuaviLor.Dashboard.Installer
         /// <summary>
         /// Writes the package's files into the Components and Images folders, the .extra marker
         /// of its main file, and a preferences entry at the end unless its main file is listed
-        /// already. Returns the message that was sent: 1024 done, 1025 a file in use, 1026
-        /// failed.
+        /// already, then tells the main window: 1024 done (LParam 1: restart needed), 1025 a
+        /// file in use, 1026 failed. With no main window yet it tells nothing.
         /// </summary>
-        public static int Install(string strPackage)
+        public static void Install(string strPackage)
         {
             int nMessage = 1024;
             int nRestart = 0;
@@ -67,10 +67,15 @@ namespace QuaviLor.Dashboard.Installer
                 nMessage = 1026;
             }
 
+            // Handed to the window's own message target, as SendMessage does within a process;
+            // under Mono user32's SendMessage is a stand-in that delivers nothing.
             foreach (Form form in Application.OpenForms)
                 if (form is MainForm)
-                    MainForm.SendMessage(form.Handle.ToInt32(), nMessage, 0, nRestart);
-            return nMessage;
+                {
+                    Message message = Message.Create(form.Handle, nMessage, IntPtr.Zero, (IntPtr)nRestart);
+                    form.WindowTarget.OnMessage(ref message);
+                    break;
+                }
         }
     }
 }
