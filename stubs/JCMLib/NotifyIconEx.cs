@@ -10,10 +10,7 @@ namespace JCMLib
 	{
 		public enum NotifyInfoFlags
 		{
-			None = ToolTipIcon.None,
-			Info = ToolTipIcon.Info,
-			Warning = ToolTipIcon.Warning,
-			Error = ToolTipIcon.Error
+			Info = ToolTipIcon.Info
 		}
 
 		private NotifyIcon notifyIcon = new NotifyIcon();
