@@ -11,7 +11,7 @@ XVFB = xvfb-run -a -s "-screen 0 1280x1024x24"
 
 build:
 	dotnet build dashboard.csproj -nologo -v q
-	gcc -shared -fPIC -o out/libwin32stub.so stubs/win32/win32.c
+	gcc -shared -fPIC -I/usr/include/mono-2.0 -o out/libwin32stub.so stubs/win32/win32.c
 
 test: build
 	dotnet build stubs/PrefsService/PrefsService.csproj -nologo -v q
@@ -19,8 +19,8 @@ test: build
 	cp $(XUNIT_CONSOLE)/xunit.* tests/bin/
 	cp tests/bin/tests.dll.config tests/bin/xunit.console.exe.config
 	mono stubs/PrefsService/bin/PrefsService.exe $(TEST_PREFS_PORT) & service=$$!; \
-	cd tests/bin && data=$$(mktemp -d) && mkdir -p $$data/config $$data/registry && \
-	  XDG_CONFIG_HOME=$$data/config MONO_REGISTRY_PATH=$$data/registry \
+	cd tests/bin && data=$$(mktemp -d) && mkdir -p $$data/config $$data/registry $$data/home && \
+	  HOME=$$data/home XDG_CONFIG_HOME=$$data/config MONO_REGISTRY_PATH=$$data/registry \
 	  $(XVFB) mono xunit.console.exe tests.dll -parallel none -noappdomain; \
 	status=$$?; kill $$service; exit $$status
 

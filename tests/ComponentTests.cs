@@ -186,15 +186,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ARegisteredWindowsMessageIsBroadcastToTheComponents()
+        public void ARegisteredWindowsMessageThatTheBarsWindowGetsReachesEachComponentsWindow()
         {
             OpenBar();
             Container(3).RegisterWindowsMessageNotification(0x8001);
-            object message = Message.Create(bar.Handle, 0x8001, (IntPtr)7, (IntPtr)9);
 
-            string said = Sandbox.NativeStderr(delegate { Sandbox.Call(bar, "WndProc", message); });
+            MainForm.SendMessage(bar.Handle.ToInt32(), 0x8001, 7, 9);
 
-            Assert.Contains("SendMessage(" + Comp("One").Handle.ToInt32() + ", 32769, 7, 9)", said);
+            Assert.Equal("32769:7:9", Sandbox.Get(Comp("One"), "LastWindowsMessage"));
+            Assert.Equal("32769:7:9", Sandbox.Get(Sandbox.Component("Bottom"), "LastWindowsMessage"));
         }
 
         [Fact]

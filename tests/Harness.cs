@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using QuaviLor.Dashboard;
 using QuaviLor.Dashboard.Components;
+using QuaviLor.Dashboard.PimsxmlCreator;
 using QuaviLor.Dashboard.UI;
 using Xunit;
 
@@ -15,13 +16,14 @@ namespace Tests
 {
     /// <summary>
     /// Test helper: the data folder (Mono's ApplicationData, at XDG_CONFIG_HOME) made anew for
-    /// each test, the sample component installed under given names, the bar opened as the
+    /// each test, the sample component installed or packed under given names, the bar opened as the
     /// start opens it, and dialogs answered as a user would.
     /// </summary>
     public class Sandbox : IDisposable
     {
         public static readonly string Bin = Path.GetDirectoryName(typeof(Sandbox).Assembly.Location);
         public readonly List<string> Dialogs = new List<string>();
+        public readonly string Repository = Path.Combine(Path.GetTempPath(), "repository-" + Guid.NewGuid().ToString("N"));
         private Timer answerer = new Timer();
         private List<Form> answered = new List<Form>();
         private Func<Form, DialogResult?> answer = delegate(Form form) { return DialogResult.OK; };
@@ -87,6 +89,29 @@ namespace Tests
             File.Create(Path.Combine(Core.ComponentsPath, name + ".dll.extra")).Close();
             Core.Preferences.AddComponent(name, name + ".dll", location, false);
             Core.SerializePrefs();
+        }
+
+        /// <summary>
+        /// Packs the sample component as name.dll, with its icon for the Images folder, into
+        /// the Repository, and lists it in components.txt.
+        /// </summary>
+        public string Package(string name, bool bRestart = false)
+        {
+            Directory.CreateDirectory(Repository);
+            string strDll = Path.Combine(Repository, name + ".dll");
+            File.Copy(Path.Combine(Bin, "SampleComponent.dll"), strDll, true);
+            Pimsxml package = new Pimsxml();
+            package.ComponentName = name + " Component";
+            package.Publisher = "Tests";
+            package.Description = "The sample as " + name;
+            package.MainFile = name + ".dll";
+            package.RestartRequired = bRestart;
+            package.AddFile(strDll);
+            package.AddFile(Path.Combine(Bin, "SampleComponent.png"), "Images");
+            string strPackage = Path.Combine(Repository, name + ".pimsxml");
+            package.Serialize(strPackage);
+            File.AppendAllText(Path.Combine(Repository, "components.txt"), name + ".pimsxml\n");
+            return strPackage;
         }
 
         public MainForm OpenBar()

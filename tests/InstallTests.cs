@@ -19,34 +19,10 @@ namespace Tests
     public class InstallTests : IDisposable
     {
         private Sandbox box = new Sandbox();
-        private string repository = Path.Combine(Path.GetTempPath(), "repository-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
             box.Dispose();
-        }
-
-        /// <summary>
-        /// Packs the sample component as name.dll, with its icon for the Images folder, into
-        /// the repository, and lists it in components.txt.
-        /// </summary>
-        private string Package(string name, bool bRestart = false)
-        {
-            Directory.CreateDirectory(repository);
-            string strDll = Path.Combine(repository, name + ".dll");
-            File.Copy(Path.Combine(Sandbox.Bin, "SampleComponent.dll"), strDll, true);
-            Pimsxml package = new Pimsxml();
-            package.ComponentName = name + " Component";
-            package.Publisher = "Tests";
-            package.Description = "The sample as " + name;
-            package.MainFile = name + ".dll";
-            package.RestartRequired = bRestart;
-            package.AddFile(strDll);
-            package.AddFile(Path.Combine(Sandbox.Bin, "SampleComponent.png"), "Images");
-            string strPackage = Path.Combine(repository, name + ".pimsxml");
-            package.Serialize(strPackage);
-            File.AppendAllText(Path.Combine(repository, "components.txt"), name + ".pimsxml\n");
-            return strPackage;
         }
 
         private static void Send(MainForm bar, int nMessage, int nLParam)
@@ -59,9 +35,9 @@ namespace Tests
         {
             box.AddComponent("One", PinLocation.None);
             MainForm bar = box.OpenBar();
-            Package("Fresh");
-            Package("Other");
-            Core.Preferences.UpdateServer = new Uri(repository).AbsoluteUri;
+            box.Package("Fresh");
+            box.Package("Other");
+            Core.Preferences.UpdateServer = new Uri(box.Repository).AbsoluteUri;
             List<string> listed = new List<string>();
             box.Answer(delegate(Form form)
             {
@@ -99,7 +75,7 @@ namespace Tests
         {
             MainForm bar = box.OpenBar();
             Core.Preferences.UseRemotePrefs = true;
-            string strPackage = Package("Fresh", true);
+            string strPackage = box.Package("Fresh", true);
 
             string strRestart = Sandbox.StartedDashboard(delegate { ComponentInstall.Install(strPackage); });
 
@@ -114,7 +90,7 @@ namespace Tests
         {
             box.AddComponent("Busy", PinLocation.None);
             MainForm bar = box.OpenBar();
-            string strPackage = Package("Busy");
+            string strPackage = box.Package("Busy");
             Send(bar, 1025, 0);
             Assert.False(bar.IsDisposed);
 
@@ -127,7 +103,7 @@ namespace Tests
         [Fact]
         public void TheStartWithTryagaininstallInstallsThePackageBeforeTheComponentsLoad()
         {
-            string strPackage = Package("Later");
+            string strPackage = box.Package("Later");
             bool bLoaded = false;
             Timer look = new Timer();
             look.Interval = 1500;
@@ -162,7 +138,7 @@ namespace Tests
         [Fact]
         public void ProgramPreferencesListsTheInstalledComponentsAndRemoveUninstallsOneUntilTheNextStartDeletesItsFiles()
         {
-            ComponentInstall.Install(Package("Fresh"));
+            ComponentInstall.Install(box.Package("Fresh"));
             box.AddComponent("One", PinLocation.None);
             MainForm bar = box.OpenBar();
             List<string> listed = new List<string>();
@@ -191,6 +167,7 @@ namespace Tests
             Assert.False(File.Exists(strDerelict));
             Assert.False(File.Exists(Path.Combine(Core.ComponentsPath, "Fresh.dll")));
             Assert.False(File.Exists(Path.Combine(Core.ImagesPath, "SampleComponent.png")));
+            Assert.False(File.Exists(Path.Combine(Core.ComponentsPath, "Fresh.dll.extra")));
             Assert.True(File.Exists(Path.Combine(Core.ComponentsPath, "One.dll")));
         }
 

@@ -139,6 +139,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AnInstalledComponentStoredAndDownloadedOnAFreshProfileIsListedByItsName()
+        {
+            QuaviLor.Dashboard.Installer.ComponentInstall.Install(box.Package("Fresh"));
+            SignupAndLogin("secret");
+            Assert.Equal(SyncResult.Success, Synch.SaveData());
+            Directory.Delete(Core.AppDataPath, true);
+            Program.PrepareFolders();
+
+            Assert.Equal(SyncResult.Success, Synch.PullData());
+
+            QuaviLor.Dashboard.UI.AssemblyEnumerator.AssemblyObject[] listed = new AssemblyEnumerator().GetInstalledAssemblies();
+            Assert.Equal("Sample Component", Assert.Single(listed).ComponentTitle);
+        }
+
+        [Fact]
         public void ExitWithRemotePrefsAsksToUpload()
         {
             MainForm bar = box.OpenBar();

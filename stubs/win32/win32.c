@@ -1,14 +1,27 @@
 /*
  * Stand-in for the Windows calls that Mono lacks (user32, advapi32, kernel32, powrprof),
- * mapped onto this library by the <dllmap> entries of dashboard.exe.config. Each call says on
- * stderr what Windows would have done and answers success; SendMessage delivers nothing.
+ * mapped onto this library by the <dllmap> entries of dashboard.exe.config. SendMessage
+ * delivers the message to the window with that handle in the running program, through the
+ * Mono runtime of the same process (its embedding API, from libmono-2.0-dev), and answers
+ * that window's result. Each other call says on stderr what Windows would have done and
+ * answers success.
  */
 #include <stdio.h>
+#include <stdint.h>
+#include <mono/metadata/image.h>
+#include <mono/metadata/class.h>
+#include <mono/metadata/object.h>
 
 int SendMessage(int hWnd, int nMsg, int wParam, int lParam)
 {
-	fprintf(stderr, "win32 stand-in: SendMessage(%d, %d, %d, %d) not delivered\n", hWnd, nMsg, wParam, lParam);
-	return 0;
+	/* System.Windows.Forms' own XplatUI.SendMessage(IntPtr, Msg, IntPtr, IntPtr). */
+	MonoImage *image = mono_image_loaded("System.Windows.Forms");
+	MonoClass *xplatui = mono_class_from_name(image, "System.Windows.Forms", "XplatUI");
+	MonoMethod *method = mono_class_get_method_from_name(xplatui, "SendMessage", 4);
+	intptr_t nHandle = hWnd, nWParam = wParam, nLParam = lParam;
+	void *args[] = { &nHandle, &nMsg, &nWParam, &nLParam };
+	MonoObject *result = mono_runtime_invoke(method, NULL, args, NULL);
+	return (int)*(intptr_t *)mono_object_unbox(result);
 }
 
 int ExitWindowsEx(int nFlags, unsigned int nReason)

@@ -11,7 +11,8 @@ namespace Sample
     /// <summary>
     /// A small plug-in component: a themed title bar with a minimise/maximise button. It keeps
     /// its height in ComponentPrefs across runs, shows a ComponentForm as its preferences,
-    /// accepts the message "Hello", fails on "Throw" and records what the host tells it.
+    /// accepts the message "Hello", fails on "Throw" and records what the host tells it and the
+    /// window messages it gets.
     /// </summary>
     [ComponentTitle("Sample Component")]
     [InitialHeight(80)]
@@ -29,6 +30,7 @@ namespace Sample
 
         public bool Minimized = false;
         public string LastMessage = "";
+        public string LastWindowsMessage = "";
         public int DragMark = -1;
         public string PrefsFile { get { return Path.Combine(Core.ComponentPrefsPath, strMainFile + ".txt"); } }
 
@@ -127,6 +129,17 @@ namespace Sample
             if (message.Title == "Throw")
                 throw new InvalidOperationException("The sample component failed.");
             return message.Title == "Hello" ? ComponentMessageResult.Accepted : ComponentMessageResult.NotAcceptedUnknownMessage;
+        }
+
+        /// <summary>
+        /// Records the window messages of the application range (WM_APP and up), which a
+        /// component registers with its host.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg >= 0x8000)
+                LastWindowsMessage = m.Msg + ":" + m.WParam + ":" + m.LParam;
+            base.WndProc(ref m);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -48,6 +48,8 @@ namespace QuaviLor.Dashboard.Installer
                     component.AddDependency(package.GetFileName(i), folder);
                 }
                 File.Create(Path.Combine(Core.ComponentsPath, package.MainFile + ".extra")).Close();
+                // A dependency too, so that uninstall, upload and download carry it along.
+                component.AddDependency(package.MainFile + ".extra", DependencyFolder.Components);
 
                 if (Core.Preferences.FindComponentByFileName(package.MainFile) == null)
                 {
