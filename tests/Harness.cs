@@ -123,6 +123,45 @@ namespace Tests
         }
 
         /// <summary>
+        /// Runs the program from its start and takes the step on its bar once that shows. True
+        /// when the program's loop then ends by itself; after ten seconds a timer's exception
+        /// unwinds it. The thread exception handler that each start adds is taken off again.
+        /// </summary>
+        public static bool Start(Action<MainForm> step, params string[] args)
+        {
+            bool bEnded = true;
+            Timer look = new Timer(), watchdog = new Timer();
+            look.Interval = 1500;
+            look.Tick += delegate
+            {
+                look.Stop();
+                foreach (Form form in OpenForms())
+                    if (form is MainForm)
+                        step((MainForm)form);
+            };
+            watchdog.Interval = 10000;
+            watchdog.Tick += delegate
+            {
+                watchdog.Stop();
+                throw new TimeoutException("The program's loop has not ended.");
+            };
+            look.Start();
+            watchdog.Start();
+            try
+            {
+                Program.Start(args);
+            }
+            catch (TimeoutException)
+            {
+                bEnded = false;
+            }
+            look.Stop();
+            watchdog.Stop();
+            Application.ThreadException -= Program.Application_ThreadException;
+            return bEnded;
+        }
+
+        /// <summary>
         /// Lets the message loop run for a while, as a user waiting would.
         /// </summary>
         public static void Pump(int milliseconds)

@@ -30,13 +30,12 @@ namespace Tests
             Sandbox.Call(bar, "WndProc", Message.Create(bar.Handle, nMessage, IntPtr.Zero, (IntPtr)nLParam));
         }
 
-        [Fact]
-        public void GetNewComponentsListsThePackagesAndInstallsOneThatTheBarThenLoads()
+        /// <summary>
+        /// Answers Get New Components as a user does: notes the packages listed, installs the
+        /// first and closes the window; every other dialog gets OK.
+        /// </summary>
+        private List<string> InstallTheFirstPackage()
         {
-            box.AddComponent("One", PinLocation.None);
-            MainForm bar = box.OpenBar();
-            box.Package("Fresh");
-            box.Package("Other");
             Core.Preferences.UpdateServer = new Uri(box.Repository).AbsoluteUri;
             List<string> listed = new List<string>();
             box.Answer(delegate(Form form)
@@ -55,6 +54,17 @@ namespace Tests
                 }));
                 return null;
             });
+            return listed;
+        }
+
+        [Fact]
+        public void GetNewComponentsListsThePackagesAndInstallsOneThatTheBarThenLoads()
+        {
+            box.AddComponent("One", PinLocation.None);
+            MainForm bar = box.OpenBar();
+            box.Package("Fresh");
+            box.Package("Other");
+            List<string> listed = InstallTheFirstPackage();
 
             Sandbox.Click(bar, "menuItem1_Click");
 
@@ -71,33 +81,50 @@ namespace Tests
         }
 
         [Fact]
-        public void AnInstallThatNeedsARestartRestartsWithWaitforitAndRecordsIgnoreRemoting()
+        public void AnInstallThatNeedsARestartEndsGetNewComponentsAndTheBarWhichSavesAndRestartsWithWaitforit()
         {
-            MainForm bar = box.OpenBar();
+            box.AddComponent("One", PinLocation.None);
+            box.Package("Fresh", true);
+            InstallTheFirstPackage();
             Core.Preferences.UseRemotePrefs = true;
-            string strPackage = box.Package("Fresh", true);
+            Core.SerializePrefs();
+            bool bEnded = false;
 
-            string strRestart = Sandbox.StartedDashboard(delegate { ComponentInstall.Install(strPackage); });
+            string strRestart = Sandbox.StartedDashboard(delegate
+            {
+                bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "menuItem1_Click"); });
+            });
 
+            Assert.True(bEnded);
             Assert.EndsWith("dashboard.exe /waitforit ", strRestart);
-            Assert.True(bar.IsDisposed);
-            Assert.Equal(new string[] { "Restart Required" }, box.Dialogs.ToArray());
+            Assert.True(File.Exists(Path.Combine(Core.ComponentPrefsPath, "One.dll.txt")));
+            Assert.Contains("Fresh.dll", File.ReadAllText(Path.Combine(Core.AppDataPath, "prefs.xml")));
+            Assert.Equal(new string[] { "Question", "Restart Required" }, box.Dialogs.ToArray());
             Assert.Equal("true", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\QuaviLor Productions\Dashboard").GetValue("IgnoreRemoting"));
         }
 
         [Fact]
-        public void APackageWhoseMainFileIsInUseGives1025AndTheBarRestartsToTryAgainButAMouseEnterDoesNot()
+        public void InstallingALoadedComponentEndsGetNewComponentsAndTheBarWhichRestartsToTryAgainButAMouseEnterDoesNot()
         {
             box.AddComponent("Busy", PinLocation.None);
-            MainForm bar = box.OpenBar();
-            string strPackage = box.Package("Busy");
-            Send(bar, 1025, 0);
-            Assert.False(bar.IsDisposed);
+            box.Package("Busy");
+            InstallTheFirstPackage();
+            bool bEnded = false, bStayed = false;
 
-            string strRestart = Sandbox.StartedDashboard(delegate { ComponentInstall.Install(strPackage); });
+            string strRestart = Sandbox.StartedDashboard(delegate
+            {
+                bEnded = Sandbox.Start(delegate(MainForm bar)
+                {
+                    Send(bar, 1025, 0);
+                    bStayed = !bar.IsDisposed;
+                    Sandbox.Click(bar, "menuItem1_Click");
+                });
+            });
 
-            Assert.EndsWith("dashboard.exe /tryagaininstall " + strPackage + " ", strRestart);
-            Assert.True(bar.IsDisposed);
+            Assert.True(bStayed);
+            Assert.True(bEnded);
+            Assert.Matches("dashboard.exe /tryagaininstall .*\\.pimsxml $", strRestart);
+            Assert.True(File.Exists(Path.Combine(Core.ComponentPrefsPath, "Busy.dll.txt")));
         }
 
         [Fact]
@@ -105,19 +132,12 @@ namespace Tests
         {
             string strPackage = box.Package("Later");
             bool bLoaded = false;
-            Timer look = new Timer();
-            look.Interval = 1500;
-            look.Tick += delegate
-            {
-                look.Stop();
-                bLoaded = Sandbox.Component("Later") != null;
-                foreach (Form form in Sandbox.OpenForms())
-                    if (form is MainForm)
-                        form.Close();
-            };
-            look.Start();
 
-            Program.Start(new string[] { "/tryagaininstall", strPackage });
+            Sandbox.Start(delegate(MainForm bar)
+            {
+                bLoaded = Sandbox.Component("Later") != null;
+                bar.Close();
+            }, "/tryagaininstall", strPackage);
 
             Assert.True(bLoaded);
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using QuaviLor.Dashboard;
 using QuaviLor.Dashboard.Components;
@@ -18,20 +20,13 @@ namespace Tests
                 box.AddComponent("Sample", PinLocation.None);
                 MainForm bar = null;
                 Control sampleParent = null;
-                Timer look = new Timer();
-                look.Interval = 1500;
-                look.Tick += delegate
+
+                Sandbox.Start(delegate(MainForm form)
                 {
-                    look.Stop();
-                    foreach (Form form in Sandbox.OpenForms())
-                        if (form is MainForm)
-                            bar = (MainForm)form;
+                    bar = form;
                     sampleParent = ((Control)Sandbox.Component("Sample")).Parent;
                     bar.Close();
-                };
-                look.Start();
-
-                Program.Start(new string[0]);
+                });
 
                 Assert.Equal(Screen.PrimaryScreen.WorkingArea.Right, bar.Right);
                 Assert.Equal(156, bar.Width);
@@ -39,6 +34,41 @@ namespace Tests
                 Assert.NotNull(((ThemeClass)Sandbox.Get(bar, "currentTheme")).V2MainBackground);
                 Assert.Equal(97, ((Control)Sandbox.Get(bar, "button1")).Width);
                 Assert.Same(Sandbox.Get(bar, "componentContainer3"), sampleParent);
+            }
+        }
+
+        [Fact]
+        public void AThemeThatCannotLoadAppliedInChangeThemeEndsTheDialogAndTheBarWhichSavesAndRestartsWithV12()
+        {
+            using (Sandbox box = new Sandbox())
+            {
+                box.AddComponent("Sample", PinLocation.None);
+                string strBroken = Path.Combine(Core.ThemesPath, "Broken");
+                Directory.CreateDirectory(strBroken);
+                File.Copy(Path.Combine(Path.Combine(Core.ThemesPath, "V12"), "theme.xml"), Path.Combine(strBroken, "theme.xml"));
+                bool bApplied = false, bEnded = false;
+                box.Answer(delegate(Form form)
+                {
+                    if (bApplied)
+                        return null;
+                    bApplied = true;
+                    ((ChangeThemeForm)form).CurrentTheme = "Broken";
+                    // Apply is clicked with the mouse, so its fault reaches the thread exception handler.
+                    Control apply = (Control)Sandbox.Get(form, "btnApply");
+                    Point point = apply.PointToScreen(new Point(apply.Width / 2, apply.Height / 2));
+                    System.Diagnostics.Process.Start("xdotool", "mousemove " + point.X + " " + point.Y + " click 1");
+                    return null;
+                });
+
+                string strRestart = Sandbox.StartedDashboard(delegate
+                {
+                    bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "menuItem5_Click"); });
+                });
+
+                Assert.True(bEnded);
+                Assert.EndsWith("dashboard.exe /waitforit ", strRestart);
+                Assert.Contains("<CurrentTheme>V12</CurrentTheme>", File.ReadAllText(Path.Combine(Core.AppDataPath, "prefs.xml")));
+                Assert.True(File.Exists(Path.Combine(Core.ComponentPrefsPath, "Sample.dll.txt")));
             }
         }
     }

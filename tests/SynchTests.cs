@@ -172,23 +172,13 @@ namespace Tests
             RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\QuaviLor Productions\Dashboard");
             key.SetValue("IgnoreRemoting", "true");
             box.Answer(delegate(Form form) { return form is MainForm ? (DialogResult?)null : DialogResult.No; });
-            Timer close = new Timer();
-            close.Interval = 1000;
-            close.Tick += delegate
-            {
-                foreach (Form form in Sandbox.OpenForms())
-                    if (form is MainForm)
-                        form.Close();
-            };
-            close.Start();
 
-            Program.Start(new string[0]);
+            Sandbox.Start(delegate(MainForm bar) { bar.Close(); });
             Assert.Equal("false", Registry.CurrentUser.OpenSubKey(@"Software\QuaviLor Productions\Dashboard").GetValue("IgnoreRemoting"));
             Assert.DoesNotContain("Question", box.Dialogs.GetRange(0, box.Dialogs.Count - 1));
 
             box.Dialogs.Clear();
-            Program.Start(new string[0]);
-            close.Stop();
+            Sandbox.Start(delegate(MainForm bar) { bar.Close(); });
             Assert.Equal("Question", box.Dialogs[0]);
         }
     }

@@ -27,6 +27,8 @@ namespace QuaviLor.Dashboard
                 // The new process is started before this one exits, and the argument is passed to
                 // it.
                 Process.Start(Core.ApplicationPath, "/waitforit");
+                if (UI.MainForm.AfterDialogs(new MethodInvoker(Application.Exit)))
+                    return;
                 Application.Exit();
             }
         }

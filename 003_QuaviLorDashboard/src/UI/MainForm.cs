@@ -164,6 +164,8 @@ namespace QuaviLor.Dashboard.UI
 						bIgnoreRemoting=true;
 						MessageBox.Show("Dashboard must restart to complete installation of this component. Click OK to restart Dashboard.", "Restart Required", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						Process.Start(Core.ApplicationPath, "/waitforit");
+						if(AfterDialogs(new MethodInvoker(this.Close)))
+							return;
 						this.Close();
 						// Returns without calling base.WndProc, because the form is already
 						// closing.
@@ -199,6 +201,8 @@ namespace QuaviLor.Dashboard.UI
 						break;
 					MessageBox.Show("That component is already installed and is in use. Codename: Dashboard must restart to install the component.", "Restart Required", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					Process.Start(Core.ApplicationPath, "/tryagaininstall "+ComponentInstall.InstallingComponent);
+					if(AfterDialogs(new MethodInvoker(this.Close)))
+						return;
 					this.Close();
 					return;
 
@@ -237,6 +241,28 @@ namespace QuaviLor.Dashboard.UI
 
 			// Every message still reaches the base AppBar handler, including those handled above.
 			base.WndProc(ref m);
+		}
+
+		/// <summary>
+		/// Under Mono a form that a modal dialog has disabled ignores Close, and Application.Exit
+		/// inside a dialog ends only the dialog's loop. So an open dialog is ended here, and the
+		/// action runs on the bar's loop once the dialog's window is gone; false when none is open.
+		/// </summary>
+		internal static bool AfterDialogs(MethodInvoker action)
+		{
+			Form bar = null, dialog = null;
+			foreach(Form form in Application.OpenForms)
+			{
+				if(form.Modal)
+					dialog = form;
+				else if(form is MainForm)
+					bar = form;
+			}
+			if(dialog == null || bar == null)
+				return false;
+			dialog.HandleDestroyed += delegate { bar.BeginInvoke(action); };
+			dialog.DialogResult = DialogResult.Cancel;
+			return true;
 		}
 
 		#endregion
