@@ -164,7 +164,10 @@ namespace Tests
 
             Container(3).ComponentPrefs(Sandbox.Component("One").Tag);
 
-            Assert.Contains(Sandbox.OpenForms(), form => form is ComponentForm && ((ComponentForm)form).Title == "Sample Component Preferences");
+            ComponentForm prefs = (ComponentForm)Assert.Single(Sandbox.OpenForms(), form => form is ComponentForm);
+            Assert.Equal("Sample Component Preferences", prefs.Title);
+            Control close = (Control)Sandbox.Get(prefs, "closeButton");
+            Assert.Equal(new Rectangle(prefs.ClientSize.Width - 26, 13, 13, 13), close.Bounds);
         }
 
         [Fact]

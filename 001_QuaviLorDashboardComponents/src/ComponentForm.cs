@@ -105,6 +105,10 @@ namespace QuaviLor.Dashboard.Components
 		protected override void OnLoad(EventArgs e) {
 			base.OnLoad (e);
 			try {
+				// Mono scales the form and its controls by AutoScaleBaseSize before Load, which
+				// moves the close button out of the form: it goes back to the top right, 13x13.
+				if(closeButton != null)
+					closeButton.Bounds = new Rectangle(this.Width - 26, 13, 13, 13);
 			} catch {}
 		}
 
