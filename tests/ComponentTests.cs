@@ -192,12 +192,12 @@ namespace Tests
         public void ARegisteredWindowsMessageThatTheBarsWindowGetsReachesEachComponentsWindow()
         {
             OpenBar();
-            Container(3).RegisterWindowsMessageNotification(0x8001);
+            Container(3).RegisterWindowsMessageNotification(1500);
 
-            MainForm.SendMessage(bar.Handle.ToInt32(), 0x8001, 7, 9);
+            MainForm.SendMessage(bar.Handle.ToInt32(), 1500, 7, 9);
 
-            Assert.Equal("32769:7:9", Sandbox.Get(Comp("One"), "LastWindowsMessage"));
-            Assert.Equal("32769:7:9", Sandbox.Get(Sandbox.Component("Bottom"), "LastWindowsMessage"));
+            Assert.Equal("1500:7:9", Sandbox.Get(Comp("One"), "LastWindowsMessage"));
+            Assert.Equal("1500:7:9", Sandbox.Get(Sandbox.Component("Bottom"), "LastWindowsMessage"));
         }
 
         [Fact]

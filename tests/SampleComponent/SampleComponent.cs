@@ -132,12 +132,12 @@ namespace Sample
         }
 
         /// <summary>
-        /// Records the window messages of the application range (WM_APP and up), which a
-        /// component registers with its host.
+        /// Records the window messages of the user range (WM_USER and up), which a component
+        /// registers with its host.
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg >= 0x8000)
+            if (m.Msg >= 0x400)
                 LastWindowsMessage = m.Msg + ":" + m.WParam + ":" + m.LParam;
             base.WndProc(ref m);
         }
