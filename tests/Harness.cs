@@ -16,8 +16,8 @@ namespace Tests
 {
     /// <summary>
     /// Test helper: the data folder (Mono's ApplicationData, at XDG_CONFIG_HOME) made anew for
-    /// each test, the sample component installed or packed under given names, the bar opened as the
-    /// start opens it, and dialogs answered as a user would.
+    /// each test, the sample component installed or packed under given names, the bar opened as
+    /// the start opens it, and dialogs answered as a user would.
     /// </summary>
     public class Sandbox : IDisposable
     {

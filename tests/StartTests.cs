@@ -53,7 +53,7 @@ namespace Tests
                         return null;
                     bApplied = true;
                     ((ChangeThemeForm)form).CurrentTheme = "Broken";
-                    // Apply is clicked with the mouse, so its fault reaches the thread exception handler.
+                    // Apply is clicked with the mouse: its fault reaches the thread exception handler.
                     Control apply = (Control)Sandbox.Get(form, "btnApply");
                     Point point = apply.PointToScreen(new Point(apply.Width / 2, apply.Height / 2));
                     System.Diagnostics.Process.Start("xdotool", "mousemove " + point.X + " " + point.Y + " click 1");

@@ -149,8 +149,7 @@ namespace Tests
 
             Assert.Equal(SyncResult.Success, Synch.PullData());
 
-            QuaviLor.Dashboard.UI.AssemblyEnumerator.AssemblyObject[] listed = new AssemblyEnumerator().GetInstalledAssemblies();
-            Assert.Equal("Sample Component", Assert.Single(listed).ComponentTitle);
+            Assert.Equal("Sample Component", Assert.Single(new AssemblyEnumerator().GetInstalledAssemblies()).ComponentTitle);
         }
 
         [Fact]

@@ -69,8 +69,7 @@ namespace QuaviLor.Dashboard.Installer
                 nMessage = 1026;
             }
 
-            // Handed to the window's own message target, as SendMessage does within a process;
-            // under Mono user32's SendMessage is a stand-in that delivers nothing.
+            // Handed to the window's own message target, as SendMessage does within a process.
             foreach (Form form in Application.OpenForms)
                 if (form is MainForm)
                 {
