@@ -58,9 +58,11 @@ namespace Tests
         }
 
         [Fact]
-        public void EachEntryLoadsInTheContainerOfItsPinInPrefsOrderSkippingAMissingDllAndAHeightOf19StartsMinimised()
+        public void EachEntryLoadsInTheContainerOfItsPinInPrefsOrderSkippingAMissingOrBrokenDllAndAHeightOf19StartsMinimised()
         {
             Core.Preferences.AddComponent("Missing", "Missing.dll", PinLocation.None, false);
+            File.WriteAllText(Path.Combine(Core.ComponentsPath, "Broken.dll"), "no library");
+            Core.Preferences.AddComponent("Broken", "Broken.dll", PinLocation.None, false);
             Directory.CreateDirectory(Core.ComponentPrefsPath);
             File.WriteAllText(Path.Combine(Core.ComponentPrefsPath, "Two.dll.txt"), "19");
             OpenBar();

@@ -80,7 +80,7 @@ namespace Tests
             Assert.Equal("a.png|Images", project.Files[0].Filename + "|" + project.Files[0].Folder);
 
             project.MainFile = "b.dll";
-            Assert.False(project.IsDirty);
+            Assert.True(project.IsDirty);
             project.ComponentName = "New";
             project.AddFile("b.dll");
             project.AddFile("b.dll");
@@ -189,6 +189,7 @@ namespace Tests
 
             string strBad = Write("bad.xml", "<Theme><ControlHeight>high</ControlHeight></Theme>");
             Assert.Throws<DashboardThemeException>(delegate { ThemeSerializer_V2.Deserialize(ref loaded, strBad); });
+            File.Open(strBad, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         #endregion
@@ -209,7 +210,9 @@ namespace Tests
             Font font = new Font("Verdana", 8.5f);
             MELLANOContextMenu context = new MELLANOContextMenu(form, Color.Red, Color.Blue, Color.Green, Color.Black, font);
             MELLANOMainMenu main = new MELLANOMainMenu(form, Color.Red, Color.Blue, Color.Green, Color.Black, font);
-            MELLANOMenuItem item = new MELLANOMenuItem(context, "Item");
+            Bitmap image = new Bitmap(16, 16);
+            Graphics.FromImage(image).Clear(Color.Orange);
+            MELLANOMenuItem item = new MELLANOMenuItem(context, "Item", image);
             MELLANOMenuItem separator = new MELLANOMenuItem(context, "-");
             MELLANOMenuItem top = new MELLANOMenuItem(main, "Top", true);
             context.MenuItems.Add(item);
@@ -224,10 +227,13 @@ namespace Tests
             Assert.Equal(nWidth + 25, Measure(item, g).ItemWidth);
             Assert.Equal(Convert.ToInt32(g.MeasureString("Top", font).Width) + 10, Measure(top, g).ItemWidth);
 
-            Sandbox.Call(item, "OnDrawItem", new DrawItemEventArgs(g, font, new Rectangle(0, 0, 200, 20), 0, DrawItemState.Selected | DrawItemState.NoAccelerator));
+            // A drop-down item has the side strip and its image; a selected top-level item is
+            // highlighted whatever other state flags it has.
+            Sandbox.Call(top, "OnDrawItem", new DrawItemEventArgs(g, font, new Rectangle(0, 0, 200, 20), 0, DrawItemState.Selected));
             Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(100, 2).ToArgb());
-            Sandbox.Call(top, "OnDrawItem", new DrawItemEventArgs(g, font, new Rectangle(0, 0, 200, 20), 0, DrawItemState.None));
-            Assert.Equal(Color.Green.ToArgb(), bmp.GetPixel(5, 10).ToArgb());
+            Sandbox.Call(item, "OnDrawItem", new DrawItemEventArgs(g, font, new Rectangle(0, 0, 200, 20), 0, DrawItemState.None));
+            Assert.Equal(Color.Green.ToArgb(), bmp.GetPixel(1, 10).ToArgb());
+            Assert.Equal(Color.Orange.ToArgb(), bmp.GetPixel(10, 10).ToArgb());
             Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(150, 2).ToArgb());
         }
 

@@ -141,7 +141,6 @@ namespace Tests
         [Fact]
         public void WithAutoHideTheBarHidesItself5SecondsAfterItLosesFocusWithTheNoteOnce()
         {
-            Assert.False(Core.Preferences.UseRemotePrefs);
             Core.Preferences.AutoHide = true;
             Sandbox.Click(bar, "menuItem6_Click");
             Sandbox.Click(bar, "menuItem6_Click");

@@ -173,6 +173,10 @@ namespace QuaviLor.Dashboard.Components
 			} catch (NullReferenceException) {
 			} catch (System.Runtime.InteropServices.ExternalException) {
 			}
+			p.Dispose();
+			b.Dispose();
+			fb.Dispose();
+			if(f != this.Font)	f.Dispose();
 		}
 
 		#endregion

@@ -242,10 +242,17 @@ namespace QuaviLor.Dashboard
                 _ignoredComponents.Add(component);
                 return false;
             }
-            // get assembly
-            Assembly assm = Assembly.LoadFrom(Core.ComponentsPath + "\\" + component.ComponentMainFile);
-            // get all types
-            Type[] types = assm.GetTypes();
+            Assembly assm;
+            Type[] types;
+            // A library that fails to load or to give its types is ignored like a missing one.
+            try
+            {
+                // get assembly
+                assm = Assembly.LoadFrom(Core.ComponentsPath + "\\" + component.ComponentMainFile);
+                // get all types
+                types = assm.GetTypes();
+            }
+            catch (Exception) { _ignoredComponents.Add(component); return false; }
             if (types == null)
             {
                 _ignoredComponents.Add(component);
@@ -288,15 +295,14 @@ namespace QuaviLor.Dashboard
                         newComponent.PinLocation = component.PinLocation.ToString();
                         ((Control)newComponent).Visible = false;
                         // A failure while theming or building the menu marks the plug-in as
-                        // ignored and stops loading. Failures in LoadFrom or GetTypes are not
-                        // caught here and reach the caller.
+                        // ignored and stops loading.
                         try
                         {
                             GiveComponentTheme(newComponent);
                             newComponent.CreateComponentMenu();
                             newComponent.MergeOldMenu();
                         }
-                        catch (Exception) { _ignoredComponents.Add(component); return false; }
+                        catch (Exception) { ((Control)newComponent).Dispose(); _ignoredComponents.Add(component); return false; }
                         // A height of exactly 19 is read as the collapsed title-bar state, so the
                         // panel starts minimized; any other height starts it maximized.
                         if (newComponent.Height == 19)

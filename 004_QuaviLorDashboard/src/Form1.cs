@@ -275,8 +275,14 @@ namespace QuaviLor.Dashboard
 			// The file is overwritten as a whole; the folder from Core.AppDataPath must already
 			// exist or the StreamWriter constructor throws.
 			StreamWriter wr = new StreamWriter(Core.AppDataPath + Path.DirectorySeparatorChar + "prefs.xml");
-			ser.Serialize(wr, data);
-			wr.Close();
+			try
+			{
+				ser.Serialize(wr, data);
+			}
+			finally
+			{
+				wr.Close();
+			}
 		}
 		public static void Deserialize(ref InnerPrefsClass data)
 		{
@@ -286,10 +292,16 @@ namespace QuaviLor.Dashboard
 				Serialize(ref data);
 			XmlSerializer ser = new XmlSerializer(typeof(InnerPrefsClass));
 			StreamReader rd = new StreamReader(Core.AppDataPath + Path.DirectorySeparatorChar + "prefs.xml");
-			// The data parameter is passed by ref because the deserializer builds a new object,
-			// and the caller's reference must be replaced by it.
-			data = (InnerPrefsClass)ser.Deserialize(rd);
-			rd.Close();
+			try
+			{
+				// The data parameter is passed by ref because the deserializer builds a new object,
+				// and the caller's reference must be replaced by it.
+				data = (InnerPrefsClass)ser.Deserialize(rd);
+			}
+			finally
+			{
+				rd.Close();
+			}
 		}
 	}
 	public class PrefsComponent

@@ -266,7 +266,9 @@ namespace QuaviLor.Dashboard.UserService
                     MemoryStream inMs = new MemoryStream(componentData[i].PrefsData);
                     CryptoStream csIn = new CryptoStream(inMs, decryptor, CryptoStreamMode.Read);
                     byte[] outData = new byte[componentData[i].PrefsData.Length];
-                    int nDecrypted = csIn.Read(outData, 0, outData.Length);
+                    int nDecrypted = 0, nRead;
+                    while ((nRead = csIn.Read(outData, nDecrypted, outData.Length - nDecrypted)) > 0)
+                        nDecrypted += nRead;
                     string path = Core.ComponentPrefsPath + "\\" + componentData[i].PrefsFileName;
                     fs = new FileStream(path, FileMode.Create, FileAccess.Write);
                     fs.Write(outData, 0, nDecrypted);
@@ -300,7 +302,7 @@ namespace QuaviLor.Dashboard.UserService
                 w.CloseForm();
                 return SyncResult.InvalidUP;
             }
-            else if (retVal == ReturnValue.UnknownError)
+            else if (retVal != ReturnValue.Success)
             {
                 MessageBox.Show("The data transfer failed. The server returned and unknown error.","Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 w.CloseForm();

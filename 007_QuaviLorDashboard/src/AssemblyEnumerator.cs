@@ -27,36 +27,40 @@ namespace QuaviLor.Dashboard
 			// by unloading it; loading them into the dashboard's own domain would keep them locked
 			// until exit.
 			AppDomain objAppDomain=AppDomain.CreateDomain("dbdisco",null,objSetup);
-
-			string[] arrAssemblies = Directory.GetFiles(strPath,"*.dll");
-			if ( arrAssemblies == null )
-				return null;
-			
-			// The loader type lives in the "handler" assembly, resolved from the startup folder
-			// set as ApplicationBase above; the returned object is a proxy, so every out value
-			// crosses the domain boundary.
-			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
 			ArrayList arrReturnValue=new ArrayList();
 
-			foreach ( string strDLL in arrAssemblies )
+			try
 			{
-				string strComponentTitle="";
-				string strTechnicalName="";
-				string strPublisher="";
-				string strEmail="";
-				string strUrl="";
-				Bitmap bitBitmapIcon=null;
-				Icon icoIconIcon=null;
-				bool isIcon=false;
-				
-				objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
-				
-				arrReturnValue.Add(new AssemblyObject(strTechnicalName,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
-			}
+				string[] arrAssemblies = Directory.GetFiles(strPath,"*.dll");
+				if ( arrAssemblies == null )
+					return null;
+			
+				// The loader type lives in the "handler" assembly, resolved from the startup folder
+				// set as ApplicationBase above; the returned object is a proxy, so every out value
+				// crosses the domain boundary.
+				AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
 
-			// Unload runs only after all entries are built; an exception from
-			// GetAssemblyInformation skips it and leaves the domain loaded.
-			AppDomain.Unload(objAppDomain);
+				foreach ( string strDLL in arrAssemblies )
+				{
+					string strComponentTitle="";
+					string strTechnicalName="";
+					string strPublisher="";
+					string strEmail="";
+					string strUrl="";
+					Bitmap bitBitmapIcon=null;
+					Icon icoIconIcon=null;
+					bool isIcon=false;
+				
+					objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
+				
+					arrReturnValue.Add(new AssemblyObject(strTechnicalName,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
+				}
+			}
+			finally
+			{
+				// The domain is unloaded even when an entry fails to load.
+				AppDomain.Unload(objAppDomain);
+			}
 			
 			AssemblyObject[] arrResults=new AssemblyObject[arrReturnValue.Count];
 
@@ -85,27 +89,32 @@ namespace QuaviLor.Dashboard
 
 			AppDomain objAppDomain=AppDomain.CreateDomain("dbdisco",null,objSetup);
 
-			AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
-
-			foreach ( string strDLL in strMainFiles )
+			try
 			{
-				string strComponentTitle="";
-				string strTechnicalName="";
-				string strPublisher="";
-				string strEmail="";
-				string strUrl="";
-				Bitmap bitBitmapIcon=null;
-				Icon icoIconIcon=null;
-				bool isIcon=false;
-				 
-				objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
-				
-				// Installed entries keep the preference's main-file path as their name, whereas
-				// folder entries use the technical name the loader reports.
-				arrReturnValue.Add(new AssemblyObject(strDLL,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
-			}
+				AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
 
-			AppDomain.Unload(objAppDomain);
+				foreach ( string strDLL in strMainFiles )
+				{
+					string strComponentTitle="";
+					string strTechnicalName="";
+					string strPublisher="";
+					string strEmail="";
+					string strUrl="";
+					Bitmap bitBitmapIcon=null;
+					Icon icoIconIcon=null;
+					bool isIcon=false;
+				 
+					objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
+				
+					// Installed entries keep the preference's main-file path as their name, whereas
+					// folder entries use the technical name the loader reports.
+					arrReturnValue.Add(new AssemblyObject(strDLL,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
+				}
+			}
+			finally
+			{
+				AppDomain.Unload(objAppDomain);
+			}
 			
 			AssemblyObject[] arrResults=new AssemblyObject[arrReturnValue.Count];
 

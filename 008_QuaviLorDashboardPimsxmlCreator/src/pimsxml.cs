@@ -179,8 +179,14 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
             FileStream theFile = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
             FileInfo theInfo = new FileInfo(FilePath);
             byte[] byteFileData = new byte[theInfo.Length];
-            theFile.Read(byteFileData, 0, Convert.ToInt32(theInfo.Length));
-            theFile.Close();
+            try
+            {
+                theFile.Read(byteFileData, 0, Convert.ToInt32(theInfo.Length));
+            }
+            finally
+            {
+                theFile.Close();
+            }
             // The bytes are stored as Base64 text so they can sit in the XML text of a File
             // element; each 3 bytes become 4 characters, so a 300 byte file adds 400 characters to
             // the package.
@@ -219,8 +225,14 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
             byte[] byteFileData = Convert.FromBase64String(strFileData);
             // FileMode.Create overwrites an existing file at the target path without asking.
             FileStream theFile = new FileStream(FilePath, FileMode.Create, FileAccess.Write);
-            theFile.Write(byteFileData, 0, byteFileData.Length);
-            theFile.Close();
+            try
+            {
+                theFile.Write(byteFileData, 0, byteFileData.Length);
+            }
+            finally
+            {
+                theFile.Close();
+            }
         }
 
         /// <summary>
@@ -346,8 +358,14 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
         {
             XmlSerializer WriteData = new XmlSerializer(typeof(PimsxmlData));
             StreamWriter myStream = new StreamWriter(strFile);
-            WriteData.Serialize(myStream, theData);
-            myStream.Close();            
+            try
+            {
+                WriteData.Serialize(myStream, theData);
+            }
+            finally
+            {
+                myStream.Close();
+            }
         }
 
         /// <summary>
@@ -359,10 +377,16 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
         {
             XmlSerializer ReadData = new XmlSerializer(typeof(PimsxmlData));
             StreamReader myStream = new StreamReader(strFile);
-            // The loaded object replaces the caller's reference completely; fields that are
-            // missing from the XML keep the default values set in PimsxmlData.
-            theData = (PimsxmlData)ReadData.Deserialize(myStream);
-            myStream.Close();
+            try
+            {
+                // The loaded object replaces the caller's reference completely; fields that are
+                // missing from the XML keep the default values set in PimsxmlData.
+                theData = (PimsxmlData)ReadData.Deserialize(myStream);
+            }
+            finally
+            {
+                myStream.Close();
+            }
         }
     }
     #endregion Pimsxml Serialization Structure
@@ -488,10 +512,10 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
             {
                 return theData.MainFile;
             }
-            // Unlike the other setters, this one does not mark the project as dirty.
             set
             {
                 theData.MainFile = value;
+                bIsDirty = true;
             }
         }
         #endregion Properties
@@ -750,8 +774,14 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
             XmlSerializer WriteData = new XmlSerializer(typeof(ProjectFileData));
             // StreamWriter creates or overwrites the target file.
             StreamWriter myStream = new StreamWriter(ProjectFile);
-            WriteData.Serialize(myStream, theData);
-            myStream.Close();
+            try
+            {
+                WriteData.Serialize(myStream, theData);
+            }
+            finally
+            {
+                myStream.Close();
+            }
         }
 
         /// <summary>
@@ -763,9 +793,15 @@ namespace QuaviLor.Dashboard.PimsxmlCreator
         {
             XmlSerializer ReadData = new XmlSerializer(typeof(ProjectFileData));
             StreamReader myStream = new StreamReader(ProjectFile);
-            // The loaded object replaces the one held by the caller.
-            theData = (ProjectFileData)ReadData.Deserialize(myStream);
-            myStream.Close();          
+            try
+            {
+                // The loaded object replaces the one held by the caller.
+                theData = (ProjectFileData)ReadData.Deserialize(myStream);
+            }
+            finally
+            {
+                myStream.Close();
+            }
         }
     }
     #endregion Project File Serialization

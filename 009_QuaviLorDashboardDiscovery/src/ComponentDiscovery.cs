@@ -15,16 +15,23 @@ namespace QuaviLor.Dashboard.Discovery
 			System.IO.FileStream fOut = new System.IO.FileStream(TempFoldername, 
 				System.IO.FileMode.Create, System.IO.FileAccess.Write); 
 
-			//copy input stream into byte array
-			Byte[] buffer = new Byte[s.Length];
-			// One Read call fills the buffer only if the stream returns everything at once and
-			// starts at position 0; the stream must support Length, so a non-seekable stream
-			// throws here.
-			s.Read(buffer,0, buffer.Length);
+			try
+			{
+				//copy input stream into byte array
+				Byte[] buffer = new Byte[s.Length];
+				// Reads go on until the stream ends, from wherever it stands; the stream must
+				// support Length, so a non-seekable stream throws here.
+				int nCopied = 0, nRead;
+				while ((nRead = s.Read(buffer, nCopied, buffer.Length - nCopied)) > 0)
+					nCopied += nRead;
 
-			//save byte array into file
-			fOut.Write(buffer, 0, buffer.Length);
-			fOut.Close();
+				//save byte array into file
+				fOut.Write(buffer, 0, nCopied);
+			}
+			finally
+			{
+				fOut.Close();
+			}
 
 			return TempFoldername;	
 		}
@@ -36,7 +43,14 @@ namespace QuaviLor.Dashboard.Discovery
 			// overloads.
 			string TempFoldername = SaveStreamToFile(s);
 
-			return GetComponentVersion(TempFoldername);
+			try
+			{
+				return GetComponentVersion(TempFoldername);
+			}
+			finally
+			{
+				File.Delete(TempFoldername);
+			}
 		}
 
 		public static int GetComponentVersion(string Filename)
@@ -66,7 +80,14 @@ namespace QuaviLor.Dashboard.Discovery
 		{
 			string TempFoldername = SaveStreamToFile(s);
 
-			GetComponentInformation(TempFoldername, ref info);
+			try
+			{
+				GetComponentInformation(TempFoldername, ref info);
+			}
+			finally
+			{
+				File.Delete(TempFoldername);
+			}
 		}
 		
 		public static void GetComponentInformation(String Filename, ref ComponentInformation info)
@@ -347,13 +368,19 @@ namespace QuaviLor.Dashboard.Discovery
 			settings.XmlResolver = null;
 
 			System.IO.StreamReader myReader = new System.IO.StreamReader(strFile);
-			System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(myReader, settings);
-			// The result replaces the caller's object entirely, so values set on it before the
-			// call are lost; elements missing from the file keep the field initialisers of a new
-			// PimsxmlData.
-			theData = (PimsxmlData)(mySerializer.Deserialize(xmlReader));
-			xmlReader.Close();
-			myReader.Close();
+			try
+			{
+				System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(myReader, settings);
+				// The result replaces the caller's object entirely, so values set on it before the
+				// call are lost; elements missing from the file keep the field initialisers of a new
+				// PimsxmlData.
+				theData = (PimsxmlData)(mySerializer.Deserialize(xmlReader));
+				xmlReader.Close();
+			}
+			finally
+			{
+				myReader.Close();
+			}
 		}
 	}
 

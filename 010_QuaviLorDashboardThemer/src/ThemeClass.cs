@@ -254,31 +254,37 @@ namespace QuaviLor.Dashboard.Themer
             if (!File.Exists(Core.ThemesPath + "\\" + strCurrentTheme + "\\theme.xml")) return;
             XmlTextReader xr = new XmlTextReader(Core.ThemesPath + "\\" + strCurrentTheme + "\\theme.xml");
 
-            // Only the first element named Theme is acted on; the reader stops there either way.
-            while (xr.Read())
+            try
             {
-                if (xr.Name == "Theme")
+                // Only the first element named Theme is acted on; the reader stops there either way.
+                while (xr.Read())
                 {
-                    // The version attribute must be exactly "3.0"; a missing attribute gives null
-                    // and takes the unsupported branch.
-                    if (xr.GetAttribute("version") == "3.0")
+                    if (xr.Name == "Theme")
                     {
-                        ThemePrefs_V2 tpTheme = new ThemePrefs_V2();
-                        // The file is opened a second time for the serializer while this reader
-                        // still has it open for reading.
-                        ThemeSerializer_V2.Deserialize(ref tpTheme, Core.ThemesPath + "\\" + strCurrentTheme + "\\theme.xml");
-                        ReturnThemeV2(strCurrentTheme, ref tpTheme);
-                    }
-                    else
-                    {
-                        MessageBox.Show("Themer Version 1.0 and 2.0 themes are no longer supported.", "Codename: Dashboard", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        xr.Close();
+                        // The version attribute must be exactly "3.0"; a missing attribute gives null
+                        // and takes the unsupported branch.
+                        if (xr.GetAttribute("version") == "3.0")
+                        {
+                            ThemePrefs_V2 tpTheme = new ThemePrefs_V2();
+                            // The file is opened a second time for the serializer while this reader
+                            // still has it open for reading.
+                            ThemeSerializer_V2.Deserialize(ref tpTheme, Core.ThemesPath + "\\" + strCurrentTheme + "\\theme.xml");
+                            ReturnThemeV2(strCurrentTheme, ref tpTheme);
+                        }
+                        else
+                        {
+                            MessageBox.Show("Themer Version 1.0 and 2.0 themes are no longer supported.", "Codename: Dashboard", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            xr.Close();
+                            break;
+                        }
                         break;
                     }
-                    break;
                 }
             }
-            xr.Close();
+            finally
+            {
+                xr.Close();
+            }
         }
         private void ReturnThemeV2(string strTheme, ref ThemePrefs_V2 theTheme)
         {

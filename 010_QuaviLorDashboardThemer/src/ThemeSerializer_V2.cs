@@ -6,8 +6,7 @@ using System.IO;
 namespace QuaviLor.Dashboard.Themer
 {
     /// <summary>
-    /// Both methods open the file with no using block, so the stream stays open if serialisation
-    /// throws.
+    /// Both methods close the file even when serialisation throws.
     /// </summary>
     public class ThemeSerializer_V2
     {
@@ -15,8 +14,14 @@ namespace QuaviLor.Dashboard.Themer
         {
             XmlSerializer xsSer = new XmlSerializer(typeof(ThemePrefs_V2));
             StreamWriter sw = new StreamWriter(strFile);
-            xsSer.Serialize(sw, tpPrefs);
-            sw.Close();
+            try
+            {
+                xsSer.Serialize(sw, tpPrefs);
+            }
+            finally
+            {
+                sw.Close();
+            }
         }
         public static void Deserialize(ref ThemePrefs_V2 tpPrefs, string strFile)
         {
@@ -32,7 +37,10 @@ namespace QuaviLor.Dashboard.Themer
                 // from the StreamReader before this try.
                 throw new DashboardThemeException("The theme file could not be loaded.");
             }
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
         }
     }
 }

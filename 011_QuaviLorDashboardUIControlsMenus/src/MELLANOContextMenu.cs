@@ -116,12 +116,16 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             // The bitmap is a fixed 500 pixels wide and is stretched to each item's bounds. The
             // vertical gradient keeps its look under horizontal stretching.
+            if (bmpBg != null)
+                bmpBg.Dispose();
             bmpBg = new Bitmap(500, nItemHeight);
             // Later colour changes through the properties are not shown until this method is
             // called again.
             Graphics grp = Graphics.FromImage(bmpBg);
             LinearGradientBrush gBrush = new LinearGradientBrush(new Rectangle(0, 0, 500, nItemHeight), startColor, endColor, LinearGradientMode.Vertical);
             grp.FillRectangle(gBrush, 0, 0, 500, nItemHeight);
+            gBrush.Dispose();
+            grp.Dispose();
         }
     }
 }

@@ -120,12 +120,16 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         {
             // The bitmap is a fixed 500 pixels wide and is stretched to each item's bounds when
             // drawn. With a vertical gradient, horizontal stretching leaves the colours unchanged.
+            if (bmpBg != null)
+                bmpBg.Dispose();
             bmpBg = new Bitmap(500, nItemHeight);
             // Setting StartColor or EndColor later does not redraw this bitmap; call this method
             // again to make the new colours show.
             Graphics grp = Graphics.FromImage(bmpBg);
             LinearGradientBrush gBrush = new LinearGradientBrush(new Rectangle(0, 0, 500, nItemHeight), startColor, endColor, LinearGradientMode.Vertical);
             grp.FillRectangle(gBrush, 0, 0, 500, nItemHeight);
+            gBrush.Dispose();
+            grp.Dispose();
         }
 
         

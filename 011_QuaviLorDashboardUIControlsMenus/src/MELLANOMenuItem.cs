@@ -190,7 +190,8 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
             // Measuring falls back to 8.5pt Tahoma when no parent or font is set, but OnDrawItem
             // has no such fallback.
             if (Parent == null || Parent.Font==null)
-                sz = e.Graphics.MeasureString(strText, new Font("Tahoma", (float)8.5));
+                using (Font fontDefault = new Font("Tahoma", (float)8.5))
+                    sz = e.Graphics.MeasureString(strText, fontDefault);
             else
                 sz = e.Graphics.MeasureString(strText, Parent.Font);
 
@@ -206,8 +207,8 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
             }
             else
             {
-                // The 25 extra pixels on non-top-level items leave room for the right-hand shadow
-                // and the 6-pixel inset of the highlight box. Top-level items add 10.
+                // The 25 extra pixels on non-top-level items leave room for the leading spaces
+                // that clear the side strip and the icon. Top-level items add 10.
                 if (!bTopLevel)
                     e.ItemWidth = Convert.ToInt32(sz.Width + 25);
                 else
@@ -231,16 +232,16 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
             if (strText == "-")
             {
                 e.Graphics.FillRectangle(new SolidBrush(Color.White), e.Bounds.Left, e.Bounds.Top, e.Bounds.Width, e.Bounds.Height);
-                e.Graphics.FillRectangle(new SolidBrush(Parent.SideColor), e.Bounds.Left, e.Bounds.Top, e.Bounds.Left + 13, e.Bounds.Height);
-                e.Graphics.DrawLine(new Pen(Color.DarkGray), rec.Left + 15, rec.Top + 1, rec.Width - 2, rec.Top + 1);
+                e.Graphics.FillRectangle(new SolidBrush(Parent.SideColor), e.Bounds.Left, e.Bounds.Top, 13, e.Bounds.Height);
+                e.Graphics.DrawLine(new Pen(Color.DarkGray), rec.Left + 15, rec.Top + 1, rec.Right - 2, rec.Top + 1);
             }
             else {
-                if (!bTopLevel) {
+                if (bTopLevel) {
                     sFormat.Alignment = StringAlignment.Center;
-                    // The states are compared for exact equality, so any extra flag, such as Focus
-                    // or Checked, makes the item fall through to the plain branch.
-                    if ((e.State == (DrawItemState.Selected | DrawItemState.NoAccelerator)) || e.State == (DrawItemState.HotLight | DrawItemState.NoAccelerator)) {
-                        if (e.State == (DrawItemState.Selected | DrawItemState.NoAccelerator)) {
+                    // The Selected and HotLight flags are tested alone, so extra flags such as
+                    // Focus, Checked or shown accelerators keep the highlight.
+                    if ((e.State & DrawItemState.Selected) != 0 || (e.State & DrawItemState.HotLight) != 0) {
+                        if ((e.State & DrawItemState.Selected) != 0) {
 					        // These five stacked gradient rectangles, each one pixel higher and
 					        // two pixels wider than the last, form a small stepped shadow at the
 					        // top-right corner of a selected entry.
@@ -256,7 +257,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
                         e.Graphics.FillRectangle(new SolidBrush(Parent.EndColor), e.Bounds.Left, e.Bounds.Top, e.Bounds.Width - 6, e.Bounds.Height);
                         // The selected outline uses the full height, while the hot-light outline
                         // is one pixel shorter so its bottom edge stays inside the bounds.
-                        if (e.State == (DrawItemState.Selected | DrawItemState.NoAccelerator))
+                        if ((e.State & DrawItemState.Selected) != 0)
  					        e.Graphics.DrawRectangle(new Pen(Color.FromKnownColor(KnownColor.ControlDark)), e.Bounds.Left, e.Bounds.Top, e.Bounds.Width - 6, e.Bounds.Height);
                         else
  					        e.Graphics.DrawRectangle(new Pen(Color.FromKnownColor(KnownColor.ControlDark)), e.Bounds.Left, e.Bounds.Top, e.Bounds.Width - 6, e.Bounds.Height - 1);
@@ -274,9 +275,9 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
                 }
                 else
                 {
-                    // A checked and selected entry is drawn the same way as a selected one; only
-                    // the exact flag combinations listed are treated as active.
-                    if (e.State == (DrawItemState.Checked | DrawItemState.NoAccelerator | DrawItemState.Selected))
+                    // A checked and selected entry is drawn the same way as a selected one; any
+                    // state with the Selected flag is treated as active.
+                    if ((e.State & (DrawItemState.Checked | DrawItemState.Selected)) == (DrawItemState.Checked | DrawItemState.Selected))
                     {
                         e.Graphics.DrawImage(Parent.bmpActiveBackground, rec.Left, rec.Top, e.Bounds.Width, e.Bounds.Height);
                         e.Graphics.DrawRectangle(Pens.Silver, e.Bounds.Left, e.Bounds.Top, e.Bounds.Width - 1, e.Bounds.Height - 1);
@@ -287,7 +288,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
                     else
                     {
 
-                        if (e.State == (DrawItemState.Selected | DrawItemState.NoAccelerator))
+                        if ((e.State & DrawItemState.Selected) != 0)
                         {
                             e.Graphics.DrawImage(Parent.bmpActiveBackground, rec.Left, rec.Top, e.Bounds.Width, e.Bounds.Height);
                             e.Graphics.DrawRectangle(Pens.Silver, e.Bounds.Left, e.Bounds.Top, e.Bounds.Width - 1, e.Bounds.Height - 1);
@@ -296,9 +297,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
                         else
                         {
                             e.Graphics.FillRectangle(new SolidBrush(Color.White), rec.Left, rec.Top, rec.Width, rec.Height);
-                            // The width argument is rec.Left + 13, so the strip is 13 pixels wide
-                            // only when the item starts at x = 0.
-                            e.Graphics.FillRectangle(new SolidBrush(Parent.SideColor), rec.Left, rec.Top, rec.Left + 13, rec.Height);
+                            e.Graphics.FillRectangle(new SolidBrush(Parent.SideColor), rec.Left, rec.Top, 13, rec.Height);
                             e.Graphics.DrawString("       " + strText, Parent.Font, Brushes.Black, rec, sFormat);
                         }
 

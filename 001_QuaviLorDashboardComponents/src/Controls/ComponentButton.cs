@@ -330,6 +330,7 @@ namespace QuaviLor.Dashboard.Components.Controls {
 				
 				// Get the size of the text
 				SizeF size = g.MeasureString(strText, this.Font);
+				g.Dispose();
 				
 				// If there is an image
 				if(bmpNormalImage == null) {
@@ -429,7 +430,7 @@ namespace QuaviLor.Dashboard.Components.Controls {
 			// is null is ignored. The other handlers cast Parent without this guard.
 			try {
 				((ComponentButton)Parent).InvokeMouseUp(e);
-			} catch (NullReferenceException) {}
+			} catch (NullReferenceException) { if(Parent != null) throw; }
 			Invalidate();
 		}
 
@@ -463,6 +464,12 @@ namespace QuaviLor.Dashboard.Components.Controls {
 		
 		protected override void OnClick(EventArgs e) {
 			((ComponentButton)Parent).InvokeClick();
+		}
+		
+		protected override void Dispose(bool disposing) {
+			// The hover preview is a top-level form of its own.
+			if(disposing)	_form.Dispose();
+			base.Dispose(disposing);
 		}
 		
 		#endregion

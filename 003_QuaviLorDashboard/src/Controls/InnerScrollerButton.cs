@@ -41,7 +41,7 @@ namespace QuaviLor.Dashboard.Controls
             Bitmap bmpTemp;
             // Until Images is set nothing is drawn; once set, the hover and down images are
             // non-null too.
-            if (bmpNormalImage == null) return;
+            if (bmpNormalImage == null) { attr.Dispose(); return; }
             bmpTemp = bmpNormalImage;
 
             // Pressed wins over hover, so dragging within the button keeps the down image.
@@ -57,6 +57,7 @@ namespace QuaviLor.Dashboard.Controls
             // Centred with integer halves: a 10-pixel image in a 25-pixel-wide control starts at x
             // = 12 - 5 = 7; larger images are clipped on both sides.
             e.Graphics.DrawImage(bmpTemp, new Rectangle(Width / 2 - bmpTemp.Width / 2, Height / 2 - bmpTemp.Height / 2, bmpTemp.Width, bmpTemp.Height), 0, 0, bmpTemp.Width, bmpTemp.Height, System.Drawing.GraphicsUnit.Pixel, attr);
+            attr.Dispose();
         }
 
 

@@ -736,6 +736,8 @@ namespace QuaviLor.Dashboard.UI
 			// Rebuilt on every resize. The theme's background image is drawn every 3 px down the
 			// form; for example, 432 px gives 147 passes, which runs slightly past the bottom
 			// edge.
+			if(bmpBackground != null)
+				bmpBackground.Dispose();
 			bmpBackground = new Bitmap(this.Width, this.Height);
 			Graphics gBackground = Graphics.FromImage(bmpBackground);
 
@@ -749,6 +751,7 @@ namespace QuaviLor.Dashboard.UI
 					gBackground.DrawImage(currentTheme.V2MainBackground, 0, i * 3, this.Width, currentTheme.V2MainBackground.Height);
 				} catch(System.NullReferenceException){}
 			}
+			gBackground.Dispose();
 		}
 	
 		private void MainForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -770,8 +773,11 @@ namespace QuaviLor.Dashboard.UI
 
 			// The two theme separator colours are drawn one pixel apart, 10 px above the panel
 			// bottom and inset 20 px on each side.
-			e.Graphics.DrawLine(new Pen(currentTheme.V2Sep1), new Point(20, panel2.Height - 10), new Point(panel2.Width - 20, panel2.Height - 10));
-			e.Graphics.DrawLine(new Pen(currentTheme.V2Sep2), new Point(20, panel2.Height - 9), new Point(panel2.Width - 20, panel2.Height - 9));
+			using(Pen penSep1 = new Pen(currentTheme.V2Sep1), penSep2 = new Pen(currentTheme.V2Sep2))
+			{
+				e.Graphics.DrawLine(penSep1, new Point(20, panel2.Height - 10), new Point(panel2.Width - 20, panel2.Height - 10));
+				e.Graphics.DrawLine(penSep2, new Point(20, panel2.Height - 9), new Point(panel2.Width - 20, panel2.Height - 9));
+			}
 		}
 
 		private void panel3_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -782,8 +788,11 @@ namespace QuaviLor.Dashboard.UI
 				throw new DashboardThemeException("Theme Error");
 			}
 
-			e.Graphics.DrawLine(new Pen(currentTheme.V2Sep1), new Point(20, 0), new Point(panel3.Width - 20, 0));
-			e.Graphics.DrawLine(new Pen(currentTheme.V2Sep2), new Point(20, 1), new Point(panel3.Width - 20, 1));
+			using(Pen penSep1 = new Pen(currentTheme.V2Sep1), penSep2 = new Pen(currentTheme.V2Sep2))
+			{
+				e.Graphics.DrawLine(penSep1, new Point(20, 0), new Point(panel3.Width - 20, 0));
+				e.Graphics.DrawLine(penSep2, new Point(20, 1), new Point(panel3.Width - 20, 1));
+			}
 		}
 
 		private void MainForm_Resize(object sender, System.EventArgs e)
@@ -1014,22 +1023,20 @@ namespace QuaviLor.Dashboard.UI
 		/// <summary>
 		/// Hides the bar to the tray and releases the appbar space. The explanatory balloon is
 		/// shown only while HideNoteShown is missing or "false", and it is then set to "true".
-		/// OpenSubKey returns null if the key does not exist.
 		/// </summary>
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
 			timer1.Stop();
 			this.Hide();
 
-			// A handler is added on every hide, so hideIcon_Click runs once for each time the bar
-			// has been hidden.
+			// A handler is added on every hide; hideIcon_Click takes it off again.
 			hideIcon.Click +=new EventHandler(hideIcon_Click);
 			hideIcon.Icon = (Icon)hideImage;
 			hideIcon.Visible = true;
 
 			// Show balloon message if needed
 			bool shown = false;
-			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\QuaviLor Productions\\Dashboard", true);
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\QuaviLor Productions\\Dashboard");
 			object o = key.GetValue("HideNoteShown");
 
 			if(o == null)
@@ -1050,6 +1057,7 @@ namespace QuaviLor.Dashboard.UI
 		internal void hideIcon_Click(object sender, System.EventArgs e)
 		{
 			this.Show();
+			hideIcon.Click -= new EventHandler(hideIcon_Click);
 			hideIcon.Remove();
 
 			// Only the primary screen re-registers as an appbar; other screens stay as a plain

@@ -112,15 +112,16 @@ namespace QuaviLor.Dashboard.UI.AssemblyEnumerator
 			{
 				e.Graphics.FillRectangle(Brushes.White,e.Bounds.Left,e.Bounds.Top,e.Bounds.Width,e.Bounds.Height);
 
-				e.Graphics.DrawString(strComponentTitle,Font,new SolidBrush(SystemColors.ControlText),(e.Bounds.Left+20),(e.Bounds.Top+2));
+				e.Graphics.DrawString(strComponentTitle,Font,SystemBrushes.ControlText,(e.Bounds.Left+20),(e.Bounds.Top+2));
 
 				colBackground=Color.White;
 			}
 			else
 			{
-				e.Graphics.FillRectangle(new SolidBrush(SystemColors.Highlight),e.Bounds.Left,e.Bounds.Top,e.Bounds.Width,e.Bounds.Height);
+				e.Graphics.FillRectangle(SystemBrushes.Highlight,e.Bounds.Left,e.Bounds.Top,e.Bounds.Width,e.Bounds.Height);
 
-				e.Graphics.DrawString(strComponentTitle,new Font(Font.FontFamily,Font.Size,FontStyle.Bold),new SolidBrush(SystemColors.HighlightText),(e.Bounds.Left+20),(e.Bounds.Top+2));
+				using ( Font fonBold=new Font(Font.FontFamily,Font.Size,FontStyle.Bold) )
+					e.Graphics.DrawString(strComponentTitle,fonBold,SystemBrushes.HighlightText,(e.Bounds.Left+20),(e.Bounds.Top+2));
 
 				colBackground=SystemColors.Highlight;
 				try
@@ -137,9 +138,9 @@ namespace QuaviLor.Dashboard.UI.AssemblyEnumerator
 				try
 				{
 					lblEmail.Top=e.Bounds.Top+4+(Font.Height*2);
-					// The e-mail link is placed right of the URL link; when the URL link is null
-					// this throws and the e-mail link stays hidden.
-					lblEmail.Left=e.Bounds.Left+25+lblUrl.Width;
+					// The e-mail link is placed right of the URL link, or in its place when there
+					// is none.
+					lblEmail.Left=e.Bounds.Left+20+(lblUrl==null ? 0 : 5+lblUrl.Width);
 					lblEmail.BackColor=colBackground;
 					lblEmail.Show();
 				}
