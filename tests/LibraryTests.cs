@@ -223,7 +223,7 @@ namespace Tests
 
             Assert.Equal(20, Measure(item, g).ItemHeight);
             Assert.Equal(3, Measure(separator, g).ItemHeight);
-            int nWidth = Convert.ToInt32(g.MeasureString("Item", font).Width);
+            int nWidth = Convert.ToInt32(g.MeasureString("       Item", font).Width);
             Assert.Equal(nWidth + 25, Measure(item, g).ItemWidth);
             Assert.Equal(Convert.ToInt32(g.MeasureString("Top", font).Width) + 10, Measure(top, g).ItemWidth);
 

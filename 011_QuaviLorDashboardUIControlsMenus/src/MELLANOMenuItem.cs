@@ -187,13 +187,15 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
         protected override void OnMeasureItem(MeasureItemEventArgs e)
         {
             SizeF sz;
+            // Drop-down items are measured with the seven leading spaces they are drawn after.
+            string strDrawn = bTopLevel ? strText : "       " + strText;
             // Measuring falls back to 8.5pt Tahoma when no parent or font is set, but OnDrawItem
             // has no such fallback.
             if (Parent == null || Parent.Font==null)
                 using (Font fontDefault = new Font("Tahoma", (float)8.5))
-                    sz = e.Graphics.MeasureString(strText, fontDefault);
+                    sz = e.Graphics.MeasureString(strDrawn, fontDefault);
             else
-                sz = e.Graphics.MeasureString(strText, Parent.Font);
+                sz = e.Graphics.MeasureString(strDrawn, Parent.Font);
 
             // Every item except a separator is 20 pixels high, which matches the active background
             // bitmap built by the menus.
@@ -207,8 +209,7 @@ namespace QuaviLor.Dashboard.UI.Controls.Menus
             }
             else
             {
-                // The 25 extra pixels on non-top-level items leave room for the leading spaces
-                // that clear the side strip and the icon. Top-level items add 10.
+                // Non-top-level items add 25 pixels to their measured text, top-level items 10.
                 if (!bTopLevel)
                     e.ItemWidth = Convert.ToInt32(sz.Width + 25);
                 else
