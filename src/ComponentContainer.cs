@@ -374,7 +374,7 @@ namespace QuaviLor.Dashboard
         public void SwitchSide(string ScreenSide)
         {
             if (Core.Preferences.ScreenSide.ToString() != ScreenSide)
-                Bar.menuItem6_Click(this, EventArgs.Empty);
+                Bar.SwitchSideClick(this, EventArgs.Empty);
         }
 
         public void RestoreWindow()

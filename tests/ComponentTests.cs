@@ -34,9 +34,9 @@ namespace Tests
             return bar;
         }
 
-        private ComponentContainer Container(int n)
+        private ComponentContainer Container(string place)
         {
-            return (ComponentContainer)Sandbox.Get(bar, "componentContainer" + n);
+            return (ComponentContainer)Sandbox.Get(bar, place + "Container");
         }
 
         private static Control Comp(string name)
@@ -67,10 +67,10 @@ namespace Tests
             File.WriteAllText(Path.Combine(Core.ComponentPrefsPath, "Two.dll.txt"), "19");
             OpenBar();
 
-            Assert.Same(Container(1), Comp("Top").Parent);
-            Assert.Same(Container(2), Comp("Bottom").Parent);
-            Assert.Same(Container(3), Comp("One").Parent);
-            Assert.Same(Container(3), Comp("Two").Parent);
+            Assert.Same(Container("top"), Comp("Top").Parent);
+            Assert.Same(Container("bottom"), Comp("Bottom").Parent);
+            Assert.Same(Container("center"), Comp("One").Parent);
+            Assert.Same(Container("center"), Comp("Two").Parent);
             Assert.True(Comp("One").Top < Comp("Two").Top);
             Assert.Equal(4, ComponentWrangler._components.Count);
             Assert.True((bool)Sandbox.Get(Comp("Two"), "Minimized"));
@@ -85,17 +85,17 @@ namespace Tests
                 box.AddComponent("Extra" + i, PinLocation.None);
             OpenBar();
 
-            Assert.Equal(Comp("Top").Height, Container(1).Height);
-            Assert.Equal(Comp("Bottom").Height, Container(2).Height);
-            Control up = (Control)Sandbox.Get(Container(3), "scrollUp"), down = (Control)Sandbox.Get(Container(3), "scrollDown");
+            Assert.Equal(Comp("Top").Height, Container("top").Height);
+            Assert.Equal(Comp("Bottom").Height, Container("bottom").Height);
+            Control up = (Control)Sandbox.Get(Container("center"), "scrollUp"), down = (Control)Sandbox.Get(Container("center"), "scrollDown");
             Assert.True(up.Visible && down.Visible);
             Assert.Equal(up.Height, Comp("Extra0").Top);
 
-            Container(3).ScrollWheelMoved(-120);
+            Container("center").ScrollWheelMoved(-120);
             Assert.Equal(up.Height - 20, Comp("Extra0").Top);
             Sandbox.Call(down.Controls[0], "OnClick", EventArgs.Empty);
             Assert.Equal(up.Height - 40, Comp("Extra0").Top);
-            Container(3).ScrollWheelMoved(240);
+            Container("center").ScrollWheelMoved(240);
             Assert.Equal(up.Height, Comp("Extra0").Top);
         }
 
@@ -121,8 +121,8 @@ namespace Tests
             Rectangle one = Comp("One").RectangleToScreen(Comp("One").ClientRectangle);
             IComponentInterface two = Sandbox.Component("Two");
 
-            Assert.False(Container(3).ComponentStoppedMoving(two.Tag.ToString(), 5, 5));
-            Assert.True(Container(3).ComponentStoppedMoving(two.Tag.ToString(), one.Left + 10, one.Top + 10));
+            Assert.False(Container("center").ComponentStoppedMoving(two.Tag.ToString(), 5, 5));
+            Assert.True(Container("center").ComponentStoppedMoving(two.Tag.ToString(), one.Left + 10, one.Top + 10));
 
             Assert.True(Comp("Two").Top < Comp("One").Top);
             bar.Close();
@@ -134,13 +134,13 @@ namespace Tests
         {
             OpenBar();
 
-            Container(3).PinComponent(Sandbox.Component("One"), PinLocation.Bottom);
-            Assert.Same(Container(2), Comp("One").Parent);
-            Assert.Equal(Comp("One").Height + Comp("Bottom").Height, Container(2).Height);
+            Container("center").PinComponent(Sandbox.Component("One"), PinLocation.Bottom);
+            Assert.Same(Container("bottom"), Comp("One").Parent);
+            Assert.Equal(Comp("One").Height + Comp("Bottom").Height, Container("bottom").Height);
             Assert.Contains("One:Bottom:false", SavedPrefs());
 
-            Container(2).UnpinComponent(Sandbox.Component("One"));
-            Assert.Same(Container(3), Comp("One").Parent);
+            Container("bottom").UnpinComponent(Sandbox.Component("One"));
+            Assert.Same(Container("center"), Comp("One").Parent);
             Assert.Contains("One:None:false", SavedPrefs());
         }
 
@@ -150,7 +150,7 @@ namespace Tests
             OpenBar();
             Control one = Comp("One");
 
-            Container(3).RemoveSingleComponent(Sandbox.Component("One").Tag);
+            Container("center").RemoveSingleComponent(Sandbox.Component("One").Tag);
 
             Assert.Null(Sandbox.Component("One"));
             Assert.True(one.IsDisposed);
@@ -164,7 +164,7 @@ namespace Tests
         {
             OpenBar();
 
-            Container(3).ComponentPrefs(Sandbox.Component("One").Tag);
+            Container("center").ComponentPrefs(Sandbox.Component("One").Tag);
 
             ComponentForm prefs = (ComponentForm)Assert.Single(Sandbox.OpenForms(), form => form is ComponentForm);
             Assert.Equal("Sample Component Preferences", prefs.Title);
@@ -180,13 +180,13 @@ namespace Tests
             ComponentMessage hello = new ComponentMessage();
             hello.Title = "Hello";
 
-            Assert.Equal(ComponentMessageResult.Accepted, Container(3).RelayMessage(one.Tag, two.Tag, hello));
+            Assert.Equal(ComponentMessageResult.Accepted, Container("center").RelayMessage(one.Tag, two.Tag, hello));
             Assert.Equal("SampleComponent:Hello", Sandbox.Get(two, "LastMessage"));
-            Assert.Equal(ComponentMessageResult.NotDeliveredCouldNotFindDestination, Container(3).RelayMessage(one.Tag, Guid.NewGuid(), hello));
-            Assert.Equal(0, Container(3).FindComponent("SampleComponent"));
-            Assert.Equal(-1, Container(3).FindComponent("OtherComponent"));
+            Assert.Equal(ComponentMessageResult.NotDeliveredCouldNotFindDestination, Container("center").RelayMessage(one.Tag, Guid.NewGuid(), hello));
+            Assert.Equal(0, Container("center").FindComponent("SampleComponent"));
+            Assert.Equal(-1, Container("center").FindComponent("OtherComponent"));
 
-            Container(1).ContainerMessage("Refresh", "now");
+            Container("top").ContainerMessage("Refresh", "now");
             Assert.Equal("ComponentContainer:Refresh", Sandbox.Get(Sandbox.Component("Bottom"), "LastMessage"));
         }
 
@@ -194,7 +194,7 @@ namespace Tests
         public void ARegisteredWindowsMessageThatTheBarsWindowGetsReachesEachComponentsWindow()
         {
             OpenBar();
-            Container(3).RegisterWindowsMessageNotification(1500);
+            Container("center").RegisterWindowsMessageNotification(1500);
 
             MainForm.SendMessage(bar.Handle.ToInt32(), 1500, 7, 9);
 

@@ -66,7 +66,7 @@ namespace Tests
             box.Package("Other");
             List<string> listed = InstallTheFirstPackage();
 
-            Sandbox.Click(bar, "menuItem1_Click");
+            Sandbox.Click(bar, "GetComponentsClick");
 
             Assert.Equal(new string[] { "Fresh Component|Tests|The sample as Fresh", "Other Component|Tests|The sample as Other" }, listed.ToArray());
             Assert.True(File.Exists(Path.Combine(Core.ComponentsPath, "Fresh.dll.extra")));
@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal("Fresh.dll", entry.ComponentMainFile);
             Assert.Equal(DependencyFolder.Images, entry.FindDependency("SampleComponent.png").Folder);
             Assert.Equal(DependencyFolder.Components, entry.FindDependency("Fresh.dll").Folder);
-            Assert.Same(Sandbox.Get(bar, "componentContainer3"), ((Control)Sandbox.Component("Fresh")).Parent);
+            Assert.Same(Sandbox.Get(bar, "centerContainer"), ((Control)Sandbox.Component("Fresh")).Parent);
             Assert.Equal(new string[] { "Install Done" }, box.Dialogs.ToArray());
         }
 
@@ -92,7 +92,7 @@ namespace Tests
 
             string strRestart = Sandbox.StartedDashboard(delegate
             {
-                bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "menuItem1_Click"); });
+                bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "GetComponentsClick"); });
             });
 
             Assert.True(bEnded);
@@ -117,7 +117,7 @@ namespace Tests
                 {
                     Send(bar, 1025, 0);
                     bStayed = !bar.IsDisposed;
-                    Sandbox.Click(bar, "menuItem1_Click");
+                    Sandbox.Click(bar, "GetComponentsClick");
                 });
             });
 
@@ -173,7 +173,7 @@ namespace Tests
                 return DialogResult.Cancel;
             });
 
-            Sandbox.Click(bar, "menuItem8_Click");
+            Sandbox.Click(bar, "PreferencesClick");
 
             Assert.Equal(new string[] { "Sample Component", "Sample Component", "1" }, listed.ToArray());
             Assert.Null(Sandbox.Component("Fresh"));

@@ -46,7 +46,7 @@ namespace Tests
             menu.Popup += delegate { bShown = true; };
             new Thread(delegate() { Thread.Sleep(1500); Process.Start("xdotool", "key Escape mousemove 10 10 click 1").WaitForExit(); }).Start();
 
-            Field<ComponentButton>(bar, "button1").InvokeClick();
+            Field<ComponentButton>(bar, "startButton").InvokeClick();
 
             Assert.True(bShown);
             string strItems = "";
@@ -73,7 +73,7 @@ namespace Tests
                 return DialogResult.OK;
             });
 
-            Sandbox.Click(bar, "menuItem5_Click");
+            Sandbox.Click(bar, "ChangeThemeClick");
 
             Assert.Equal(new object[] { "Night", "V12" }, (System.Collections.IEnumerable)themes);
             Color night = Color.FromArgb(1, 2, 3);
@@ -87,7 +87,7 @@ namespace Tests
         [Fact]
         public void SwitchSideMovesTheBarToTheLeftEdgeAndSavesTheSide()
         {
-            Sandbox.Click(bar, "menuItem6_Click");
+            Sandbox.Click(bar, "SwitchSideClick");
 
             Assert.Equal(Screen.PrimaryScreen.WorkingArea.Left, bar.Left);
             Core.DeserializePrefs();
@@ -109,11 +109,11 @@ namespace Tests
                 return DialogResult.OK;
             });
 
-            Sandbox.Click(bar, "menuItem8_Click");
+            Sandbox.Click(bar, "PreferencesClick");
 
             Assert.False(bar.TopMost);
-            Assert.False(Field<Panel>(bar, "panel3").Visible);
-            Assert.True(Field<System.Windows.Forms.Timer>(bar, "timer1").Enabled);
+            Assert.False(Field<Panel>(bar, "systemButtonsPanel").Visible);
+            Assert.True(Field<System.Windows.Forms.Timer>(bar, "hideTimer").Enabled);
             Assert.False(bar.IsAppBarRegistered());
             Assert.Equal(Screen.AllScreens[0].Bounds.Right - 156, bar.Left);
             Assert.Equal(Core.ApplicationPath, Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").GetValue("Dashboard2"));
@@ -126,7 +126,7 @@ namespace Tests
         [Fact]
         public void TheMinimiseButtonHidesTheBarToTheTrayAndAClickOnTheIconRestoresIt()
         {
-            Sandbox.Click(bar, "button3_Click");
+            Sandbox.Click(bar, "minimizeButton_Click");
             Assert.False(bar.Visible);
             Assert.False(bar.IsAppBarRegistered());
             Assert.True(Field<JCMLib.NotifyIconEx>(bar, "hideIcon").Visible);
@@ -142,14 +142,14 @@ namespace Tests
         public void WithAutoHideTheBarHidesItself5SecondsAfterItLosesFocusWithTheNoteOnce()
         {
             Core.Preferences.AutoHide = true;
-            Sandbox.Click(bar, "menuItem6_Click");
-            Sandbox.Click(bar, "menuItem6_Click");
-            System.Windows.Forms.Timer timer = Field<System.Windows.Forms.Timer>(bar, "timer1");
+            Sandbox.Click(bar, "SwitchSideClick");
+            Sandbox.Click(bar, "SwitchSideClick");
+            System.Windows.Forms.Timer timer = Field<System.Windows.Forms.Timer>(bar, "hideTimer");
 
             bar.MainForm_Deactivate(bar, EventArgs.Empty);
             Assert.True(timer.Enabled);
             Assert.Equal(5000, timer.Interval);
-            Sandbox.Click(bar, "timer1_Tick");
+            Sandbox.Click(bar, "hideTimer_Tick");
 
             Assert.False(bar.Visible);
             Assert.False(timer.Enabled);
@@ -166,7 +166,7 @@ namespace Tests
                 return DialogResult.OK;
             });
 
-            Sandbox.Click(bar, "menuItem10_Click");
+            Sandbox.Click(bar, "AboutClick");
 
             Assert.Equal("Codename: Dashboard Version 2.1.0.0", strText);
         }
@@ -174,7 +174,7 @@ namespace Tests
         [Fact]
         public void RestartStartsDashboardWithWaitforitAndCloses()
         {
-            string strRestart = Sandbox.StartedDashboard(delegate { Sandbox.Click(bar, "menuItem13_Click"); });
+            string strRestart = Sandbox.StartedDashboard(delegate { Sandbox.Click(bar, "RestartClick"); });
 
             Assert.True(bar.IsDisposed);
             Assert.EndsWith("dashboard.exe /waitforit ", strRestart);
@@ -196,7 +196,7 @@ namespace Tests
         [Fact]
         public void TheCloseButtonClosesTheComponentsAndSavesPrefsXml()
         {
-            Sandbox.Click(bar, "button2_Click");
+            Sandbox.Click(bar, "closeButton_Click");
 
             Assert.True(bar.IsDisposed);
             Assert.True(File.Exists(Path.Combine(Core.ComponentPrefsPath, "One.dll.txt")));

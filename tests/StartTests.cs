@@ -32,8 +32,8 @@ namespace Tests
                 Assert.Equal(156, bar.Width);
                 Assert.Equal("V12", Core.Preferences.CurrentTheme);
                 Assert.NotNull(((ThemeClass)Sandbox.Get(bar, "currentTheme")).V2MainBackground);
-                Assert.Equal(97, ((Control)Sandbox.Get(bar, "button1")).Width);
-                Assert.Same(Sandbox.Get(bar, "componentContainer3"), sampleParent);
+                Assert.Equal(97, ((Control)Sandbox.Get(bar, "startButton")).Width);
+                Assert.Same(Sandbox.Get(bar, "centerContainer"), sampleParent);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Tests
 
                 string strRestart = Sandbox.StartedDashboard(delegate
                 {
-                    bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "menuItem5_Click"); });
+                    bEnded = Sandbox.Start(delegate(MainForm bar) { Sandbox.Click(bar, "ChangeThemeClick"); });
                 });
 
                 Assert.True(bEnded);

@@ -35,21 +35,21 @@ namespace QuaviLor.Dashboard.UI
 		ArrayList alWndMessages = new ArrayList();
 		SplashScreen mainSplash = null;
 		private QuaviLor.Dashboard.Themer.ThemeClass currentTheme = null;
-		private System.Windows.Forms.Panel panel1;
-		private QuaviLor.Dashboard.Components.Controls.ComponentButton button2;
-		private QuaviLor.Dashboard.Components.Controls.ComponentButton button1;
-		private QuaviLor.Dashboard.Components.Controls.ComponentButton button3;
+		private System.Windows.Forms.Panel topPanel;
+		private QuaviLor.Dashboard.Components.Controls.ComponentButton closeButton;
+		private QuaviLor.Dashboard.Components.Controls.ComponentButton startButton;
+		private QuaviLor.Dashboard.Components.Controls.ComponentButton minimizeButton;
 		private QuaviLor.Dashboard.Components.Controls.ComponentButton shutdownButton;
 		private QuaviLor.Dashboard.Components.Controls.ComponentButton restartButton;
 		private QuaviLor.Dashboard.Components.Controls.ComponentButton standbyButton;
-		private Panel panel2;
-		private Panel panel3;
+		private Panel topSeparatorPanel;
+		private Panel systemButtonsPanel;
 		private ComponentButton logoffButton;
-		private ComponentContainer componentContainer1;
-		private ComponentContainer componentContainer2;
-		private Panel panel4;
-		private Timer timer1;
-		private ComponentContainer componentContainer3;
+		private ComponentContainer topContainer;
+		private ComponentContainer bottomContainer;
+		private Panel bottomSeparatorPanel;
+		private Timer hideTimer;
+		private ComponentContainer centerContainer;
 		private System.ComponentModel.IContainer components;
 		private string strScreen = "";
 		private bool bAutoHide = false;
@@ -183,12 +183,12 @@ namespace QuaviLor.Dashboard.UI
 					{
 						// A new tray icon is made for each failure; IgnoreIcon_BalloonClick
 						// removes it once the user has seen the details.
-						NotifyIconEx ballonIcon = new NotifyIconEx();
-						ballonIcon.Icon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("QuaviLor.Dashboard.Images.dbicon.ico"));
-						ballonIcon.BalloonClick +=new EventHandler(IgnoreIcon_BalloonClick);
-						ballonIcon.Click += new EventHandler(IgnoreIcon_BalloonClick);
-						ballonIcon.Visible = true;
-						ballonIcon.ShowBalloon("Component Load Failure", "Some components could not be loaded. Click here to view detailed information", NotifyIconEx.NotifyInfoFlags.Info, 10000);
+						NotifyIconEx balloonIcon = new NotifyIconEx();
+						balloonIcon.Icon = new Icon(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("QuaviLor.Dashboard.Images.dbicon.ico"));
+						balloonIcon.BalloonClick +=new EventHandler(IgnoreIcon_BalloonClick);
+						balloonIcon.Click += new EventHandler(IgnoreIcon_BalloonClick);
+						balloonIcon.Visible = true;
+						balloonIcon.ShowBalloon("Component Load Failure", "Some components could not be loaded. Click here to view detailed information", NotifyIconEx.NotifyInfoFlags.Info, 10000);
 					}
 					break;
 
@@ -276,21 +276,21 @@ namespace QuaviLor.Dashboard.UI
 			Color mainColor = currentTheme.V2ComponentBackground.GetPixel(currentTheme.V2ComponentBackground.Width / 2, 0);
 			mainMenu = new MELLANOContextMenu(this, mainColor, SystemColors.ControlLightLight, mainColor, currentTheme.V2FontColor, new Font(currentTheme.V2FontName, (float)8.5));
 			
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Change Theme", new EventHandler(menuItem5_Click)));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Switch Side", new EventHandler(menuItem6_Click)));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Restart", new EventHandler(menuItem13_Click)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Change Theme", new EventHandler(ChangeThemeClick)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Switch Side", new EventHandler(SwitchSideClick)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Restart", new EventHandler(RestartClick)));
 			
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "-"));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Program Preferences", new EventHandler(menuItem8_Click)));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Get New Components", new System.EventHandler(menuItem1_Click)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Program Preferences", new EventHandler(PreferencesClick)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Get New Components", new System.EventHandler(GetComponentsClick)));
 
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "-"));
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Prefs Service Signup", new System.EventHandler(SignupClick)));
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Store My Preferences", new System.EventHandler(UploadClick)));
 			
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "-"));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "About...", new EventHandler(menuItem10_Click)));
-			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Exit", new EventHandler(menuItem12_Click)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "About...", new EventHandler(AboutClick)));
+			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Exit", new EventHandler(ExitClick)));
 		}
 
 		private void SignupClick(Object sender, System.EventArgs e)
@@ -338,98 +338,98 @@ namespace QuaviLor.Dashboard.UI
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			this.panel1 = new System.Windows.Forms.Panel();
-			this.panel2 = new System.Windows.Forms.Panel();
-			this.panel3 = new System.Windows.Forms.Panel();
-			this.panel4 = new System.Windows.Forms.Panel();
-			this.timer1 = new System.Windows.Forms.Timer(this.components);
-			this.componentContainer3 = new QuaviLor.Dashboard.ComponentContainer();
-			this.componentContainer2 = new QuaviLor.Dashboard.ComponentContainer();
-			this.componentContainer1 = new QuaviLor.Dashboard.ComponentContainer();
+			this.topPanel = new System.Windows.Forms.Panel();
+			this.topSeparatorPanel = new System.Windows.Forms.Panel();
+			this.systemButtonsPanel = new System.Windows.Forms.Panel();
+			this.bottomSeparatorPanel = new System.Windows.Forms.Panel();
+			this.hideTimer = new System.Windows.Forms.Timer(this.components);
+			this.centerContainer = new QuaviLor.Dashboard.ComponentContainer();
+			this.bottomContainer = new QuaviLor.Dashboard.ComponentContainer();
+			this.topContainer = new QuaviLor.Dashboard.ComponentContainer();
 			this.SuspendLayout();
 			// 
-			// panel1
+			// topPanel
 			// 
-			this.panel1.BackColor = System.Drawing.Color.Transparent;
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-			this.panel1.Location = new System.Drawing.Point(0, 0);
-			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(156, 24);
-			this.panel1.TabIndex = 2;
+			this.topPanel.BackColor = System.Drawing.Color.Transparent;
+			this.topPanel.Dock = System.Windows.Forms.DockStyle.Top;
+			this.topPanel.Location = new System.Drawing.Point(0, 0);
+			this.topPanel.Name = "topPanel";
+			this.topPanel.Size = new System.Drawing.Size(156, 24);
+			this.topPanel.TabIndex = 2;
 			// 
-			// panel2
+			// topSeparatorPanel
 			// 
-			this.panel2.BackColor = System.Drawing.Color.Transparent;
-			this.panel2.Dock = System.Windows.Forms.DockStyle.Top;
-			this.panel2.Location = new System.Drawing.Point(0, 24);
-			this.panel2.Name = "panel2";
-			this.panel2.Size = new System.Drawing.Size(156, 16);
-			this.panel2.TabIndex = 3;
-			this.panel2.Paint += new System.Windows.Forms.PaintEventHandler(this.panel2_Paint);
+			this.topSeparatorPanel.BackColor = System.Drawing.Color.Transparent;
+			this.topSeparatorPanel.Dock = System.Windows.Forms.DockStyle.Top;
+			this.topSeparatorPanel.Location = new System.Drawing.Point(0, 24);
+			this.topSeparatorPanel.Name = "topSeparatorPanel";
+			this.topSeparatorPanel.Size = new System.Drawing.Size(156, 16);
+			this.topSeparatorPanel.TabIndex = 3;
+			this.topSeparatorPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.topSeparatorPanel_Paint);
 			// 
-			// panel3
+			// systemButtonsPanel
 			// 
-			this.panel3.BackColor = System.Drawing.Color.Transparent;
-			this.panel3.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.panel3.Location = new System.Drawing.Point(0, 400);
-			this.panel3.Name = "panel3";
-			this.panel3.Size = new System.Drawing.Size(156, 32);
-			this.panel3.TabIndex = 4;
+			this.systemButtonsPanel.BackColor = System.Drawing.Color.Transparent;
+			this.systemButtonsPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.systemButtonsPanel.Location = new System.Drawing.Point(0, 400);
+			this.systemButtonsPanel.Name = "systemButtonsPanel";
+			this.systemButtonsPanel.Size = new System.Drawing.Size(156, 32);
+			this.systemButtonsPanel.TabIndex = 4;
 			// 
-			// panel4
+			// bottomSeparatorPanel
 			// 
-			this.panel4.BackColor = System.Drawing.Color.Transparent;
-			this.panel4.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.panel4.Location = new System.Drawing.Point(0, 392);
-			this.panel4.Name = "panel4";
-			this.panel4.Size = new System.Drawing.Size(156, 8);
-			this.panel4.TabIndex = 7;
-			this.panel4.Paint += new System.Windows.Forms.PaintEventHandler(this.panel3_Paint);
+			this.bottomSeparatorPanel.BackColor = System.Drawing.Color.Transparent;
+			this.bottomSeparatorPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.bottomSeparatorPanel.Location = new System.Drawing.Point(0, 392);
+			this.bottomSeparatorPanel.Name = "bottomSeparatorPanel";
+			this.bottomSeparatorPanel.Size = new System.Drawing.Size(156, 8);
+			this.bottomSeparatorPanel.TabIndex = 7;
+			this.bottomSeparatorPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.bottomSeparatorPanel_Paint);
 			// 
-			// timer1
+			// hideTimer
 			// 
-			this.timer1.Interval = 5000;
-			this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+			this.hideTimer.Interval = 5000;
+			this.hideTimer.Tick += new System.EventHandler(this.hideTimer_Tick);
 			// 
-			// componentContainer3
+			// centerContainer
 			// 
-			this.componentContainer3.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.componentContainer3.Location = new System.Drawing.Point(0, 40);
-			this.componentContainer3.Name = "componentContainer3";
-			this.componentContainer3.PinLocation = QuaviLor.Dashboard.PinLocation.None;
-			this.componentContainer3.Size = new System.Drawing.Size(156, 352);
-			this.componentContainer3.TabIndex = 8;
+			this.centerContainer.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.centerContainer.Location = new System.Drawing.Point(0, 40);
+			this.centerContainer.Name = "centerContainer";
+			this.centerContainer.PinLocation = QuaviLor.Dashboard.PinLocation.None;
+			this.centerContainer.Size = new System.Drawing.Size(156, 352);
+			this.centerContainer.TabIndex = 8;
 			// 
-			// componentContainer2
+			// bottomContainer
 			// 
-			this.componentContainer2.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.componentContainer2.Location = new System.Drawing.Point(0, 400);
-			this.componentContainer2.Name = "componentContainer2";
-			this.componentContainer2.PinLocation = QuaviLor.Dashboard.PinLocation.None;
-			this.componentContainer2.Size = new System.Drawing.Size(156, 0);
-			this.componentContainer2.TabIndex = 6;
+			this.bottomContainer.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.bottomContainer.Location = new System.Drawing.Point(0, 400);
+			this.bottomContainer.Name = "bottomContainer";
+			this.bottomContainer.PinLocation = QuaviLor.Dashboard.PinLocation.None;
+			this.bottomContainer.Size = new System.Drawing.Size(156, 0);
+			this.bottomContainer.TabIndex = 6;
 			// 
-			// componentContainer1
+			// topContainer
 			// 
-			this.componentContainer1.Dock = System.Windows.Forms.DockStyle.Top;
-			this.componentContainer1.Location = new System.Drawing.Point(0, 24);
-			this.componentContainer1.Name = "componentContainer1";
-			this.componentContainer1.PinLocation = QuaviLor.Dashboard.PinLocation.None;
-			this.componentContainer1.Size = new System.Drawing.Size(156, 0);
-			this.componentContainer1.TabIndex = 5;
+			this.topContainer.Dock = System.Windows.Forms.DockStyle.Top;
+			this.topContainer.Location = new System.Drawing.Point(0, 24);
+			this.topContainer.Name = "topContainer";
+			this.topContainer.PinLocation = QuaviLor.Dashboard.PinLocation.None;
+			this.topContainer.Size = new System.Drawing.Size(156, 0);
+			this.topContainer.TabIndex = 5;
 			// 
 			// MainForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 14);
 			this.ClientSize = new System.Drawing.Size(156, 432);
 			this.ControlBox = false;
-			this.Controls.Add(this.componentContainer3);
-			this.Controls.Add(this.panel4);
-			this.Controls.Add(this.componentContainer2);
-			this.Controls.Add(this.panel2);
-			this.Controls.Add(this.panel3);
-			this.Controls.Add(this.componentContainer1);
-			this.Controls.Add(this.panel1);
+			this.Controls.Add(this.centerContainer);
+			this.Controls.Add(this.bottomSeparatorPanel);
+			this.Controls.Add(this.bottomContainer);
+			this.Controls.Add(this.topSeparatorPanel);
+			this.Controls.Add(this.systemButtonsPanel);
+			this.Controls.Add(this.topContainer);
+			this.Controls.Add(this.topPanel);
 			this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -508,17 +508,17 @@ namespace QuaviLor.Dashboard.UI
 		{
 			ComponentWrangler.LoadAllComponents();
 
-			componentContainer1.MainSplash = mainSplash;
-			componentContainer2.MainSplash = mainSplash;
-			componentContainer3.MainSplash = mainSplash;
+			topContainer.MainSplash = mainSplash;
+			bottomContainer.MainSplash = mainSplash;
+			centerContainer.MainSplash = mainSplash;
 
-			componentContainer1.PinLocation = PinLocation.Top;
-			componentContainer2.PinLocation = PinLocation.Bottom;
-			componentContainer3.PinLocation = PinLocation.None;
+			topContainer.PinLocation = PinLocation.Top;
+			bottomContainer.PinLocation = PinLocation.Bottom;
+			centerContainer.PinLocation = PinLocation.None;
 
-			componentContainer1.LoadApp();
-			componentContainer2.LoadApp();
-			componentContainer3.LoadApp();
+			topContainer.LoadApp();
+			bottomContainer.LoadApp();
+			centerContainer.LoadApp();
 						
 			// Init components
 			ComponentWrangler.InitializeAllComponents();
@@ -527,12 +527,12 @@ namespace QuaviLor.Dashboard.UI
 
 			currentTheme = new ThemeClass(Core.Preferences.CurrentTheme, false);
 
-			panel1.Height = currentTheme.ControlHeight;
+			topPanel.Height = currentTheme.ControlHeight;
 			
 			if(!currentTheme.ShowSep)
-				panel2.Hide();
+				topSeparatorPanel.Hide();
 			else
-				panel2.Show();
+				topSeparatorPanel.Show();
 
 			// The splash screen is passed only by the SplashScreen constructor. With the
 			// parameterless constructor, mainSplash stays null.
@@ -554,9 +554,9 @@ namespace QuaviLor.Dashboard.UI
 
 		private void ThemeButtons()
 		{
-			button1.Images = new Bitmap[3]{ currentTheme.V2StartButton, currentTheme.V2StartButtonHighlight, currentTheme.V2StartButtonDown };
-			button2.Images = new Bitmap[3]{ currentTheme.V2CloseButton, currentTheme.V2CloseButtonHighlight, currentTheme.V2CloseButtonDown };
-			button3.Images = new Bitmap[3]{ currentTheme.V2ComponentMinimizeButton, currentTheme.V2ComponentMinimizeButtonHighlight, currentTheme.V2ComponentMinimizeButtonDown };
+			startButton.Images = new Bitmap[3]{ currentTheme.V2StartButton, currentTheme.V2StartButtonHighlight, currentTheme.V2StartButtonDown };
+			closeButton.Images = new Bitmap[3]{ currentTheme.V2CloseButton, currentTheme.V2CloseButtonHighlight, currentTheme.V2CloseButtonDown };
+			minimizeButton.Images = new Bitmap[3]{ currentTheme.V2ComponentMinimizeButton, currentTheme.V2ComponentMinimizeButtonHighlight, currentTheme.V2ComponentMinimizeButtonDown };
 
 			shutdownButton.Images = new Bitmap[3]{ currentTheme.V2ShutdownButton, currentTheme.V2ShutdownButtonHighlight, currentTheme.V2ShutdownButtonDown };
 			restartButton.Images = new Bitmap[3]{ currentTheme.V2RestartButton, currentTheme.V2RestartButtonHighlight, currentTheme.V2RestartButtonDown };
@@ -579,66 +579,66 @@ namespace QuaviLor.Dashboard.UI
 		{
 			// Buttons are created here rather than in InitializeComponent, so ThemeButtons can
 			// only run after this point. The system buttons sit 20 px apart, starting 20 px above
-			// the bottom of panel3.
-			button1 = new ComponentButton();
-			button1.Parent = panel1;
-			button1.Dock = DockStyle.Left;
-			button1.Top = 0;
-			button1.Left = 0;
-			button1.Click += new EventHandler(this.button1_Click);
-			button1.Show();
+			// the bottom of systemButtonsPanel.
+			startButton = new ComponentButton();
+			startButton.Parent = topPanel;
+			startButton.Dock = DockStyle.Left;
+			startButton.Top = 0;
+			startButton.Left = 0;
+			startButton.Click += new EventHandler(this.startButton_Click);
+			startButton.Show();
 
-			button2 = new ComponentButton();
-			button2.Parent = panel1;
+			closeButton = new ComponentButton();
+			closeButton.Parent = topPanel;
 			// Positions assume the 156-pixel bar width; the right anchor keeps the close and
 			// minimise buttons on the right edge.
-			button2.Left = 136;
-			button2.Top = 2;
-			button2.Anchor = (AnchorStyles.Right | AnchorStyles.Top);
-			button2.Click += new EventHandler(this.button2_Click);
-			button2.Show();
+			closeButton.Left = 136;
+			closeButton.Top = 2;
+			closeButton.Anchor = (AnchorStyles.Right | AnchorStyles.Top);
+			closeButton.Click += new EventHandler(this.closeButton_Click);
+			closeButton.Show();
 
-			button3 = new ComponentButton();
-			button3.Parent = panel1;
-			button3.Left = 118;
-			button3.Top = 2;
-			button3.Anchor = (AnchorStyles.Right | AnchorStyles.Top);
-			button3.Click += new EventHandler(this.button3_Click);
-			button3.Show();
+			minimizeButton = new ComponentButton();
+			minimizeButton.Parent = topPanel;
+			minimizeButton.Left = 118;
+			minimizeButton.Top = 2;
+			minimizeButton.Anchor = (AnchorStyles.Right | AnchorStyles.Top);
+			minimizeButton.Click += new EventHandler(this.minimizeButton_Click);
+			minimizeButton.Show();
 
 			shutdownButton = new ComponentButton();
-			shutdownButton.Parent = panel3;
+			shutdownButton.Parent = systemButtonsPanel;
 			shutdownButton.Left = 42;
-			shutdownButton.Top = panel3.Height - 20;
+			shutdownButton.Top = systemButtonsPanel.Height - 20;
 			shutdownButton.Show();
 
 			restartButton = new ComponentButton();
-			restartButton.Parent = panel3;
+			restartButton.Parent = systemButtonsPanel;
 			restartButton.Left = 62;
-			restartButton.Top = panel3.Height - 20;
+			restartButton.Top = systemButtonsPanel.Height - 20;
 			restartButton.Show();
 
 			standbyButton = new ComponentButton();
-			standbyButton.Parent = panel3;
+			standbyButton.Parent = systemButtonsPanel;
 			standbyButton.Left = 82;
-			standbyButton.Top = panel3.Height - 20;
+			standbyButton.Top = systemButtonsPanel.Height - 20;
 			standbyButton.Show();
 
 			logoffButton = new ComponentButton();
-			logoffButton.Parent = panel3;
+			logoffButton.Parent = systemButtonsPanel;
 			logoffButton.Left = 102;
-			logoffButton.Top = panel3.Height - 20;
+			logoffButton.Top = systemButtonsPanel.Height - 20;
 			logoffButton.Show();
 
 			ThemeButtons();
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void startButton_Click(object sender, System.EventArgs e)
 		{
-			mainMenu.Show(this, new Point(button1.Left, button1.Top));
+			mainMenu.Show(this, new Point(startButton.Left, startButton.Top));
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void GetComponentsClick(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -651,23 +651,23 @@ namespace QuaviLor.Dashboard.UI
 			{}
 		}
 
-		private void menuItem10_Click(object sender, System.EventArgs e)
+		private void AboutClick(object sender, System.EventArgs e)
 		{
 			// Auto-hide is suspended while the modal dialog is open, so the timer cannot hide the
 			// bar behind it.
 			bool autohideOnExit = bAutoHide;
 			bAutoHide = false;
-			timer1.Stop();
+			hideTimer.Stop();
 
 			new AboutForm().ShowDialog();
 			bAutoHide = autohideOnExit;
 		}
 
-		private void menuItem8_Click(object sender, System.EventArgs e)
+		private void PreferencesClick(object sender, System.EventArgs e)
 		{
 			bool autohideOnExit = bAutoHide;
 			bAutoHide = false;
-			timer1.Stop();
+			hideTimer.Stop();
 
 			PrefsForm prefsForm = new PrefsForm();
 			prefsForm.ShowDialog();
@@ -678,11 +678,11 @@ namespace QuaviLor.Dashboard.UI
 			OrderReinit();
 		}
 
-		private void menuItem5_Click(object sender, System.EventArgs e)
+		private void ChangeThemeClick(object sender, System.EventArgs e)
 		{
 			bool autohideOnExit = bAutoHide;
 			bAutoHide = false;
-			timer1.Stop();
+			hideTimer.Stop();
 
 			ChangeThemeForm themeForm = new ChangeThemeForm();
 			themeForm.CurrentTheme = Core.Preferences.CurrentTheme;
@@ -701,12 +701,12 @@ namespace QuaviLor.Dashboard.UI
 			mainMenu.CreateActiveBackground(20);
 		}
 
-		private void menuItem12_Click(object sender, System.EventArgs e)
+		private void ExitClick(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
 
-		internal void menuItem6_Click(object sender, System.EventArgs e)
+		internal void SwitchSideClick(object sender, System.EventArgs e)
 		{
 			// If it's on the right move to the left, vice versa
 			if(Core.Preferences.ScreenSide.ToString() == "Right")
@@ -721,12 +721,12 @@ namespace QuaviLor.Dashboard.UI
 
 		public void OrderReinit()
 		{
-			componentContainer1.ReinitializeComponents();
-			componentContainer2.ReinitializeComponents();
-			componentContainer3.ReinitializeComponents();
+			topContainer.ReinitializeComponents();
+			bottomContainer.ReinitializeComponents();
+			centerContainer.ReinitializeComponents();
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void closeButton_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
@@ -761,7 +761,7 @@ namespace QuaviLor.Dashboard.UI
 			e.Graphics.DrawImage(bmpBackground, 0,0);
 		}
 
-		private void panel2_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+		private void topSeparatorPanel_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			// A missing theme is reported and then thrown as DashboardThemeException, which the
 			// caller treats as the signal to restart with the default theme.
@@ -775,12 +775,12 @@ namespace QuaviLor.Dashboard.UI
 			// bottom and inset 20 px on each side.
 			using(Pen penSep1 = new Pen(currentTheme.V2Sep1), penSep2 = new Pen(currentTheme.V2Sep2))
 			{
-				e.Graphics.DrawLine(penSep1, new Point(20, panel2.Height - 10), new Point(panel2.Width - 20, panel2.Height - 10));
-				e.Graphics.DrawLine(penSep2, new Point(20, panel2.Height - 9), new Point(panel2.Width - 20, panel2.Height - 9));
+				e.Graphics.DrawLine(penSep1, new Point(20, topSeparatorPanel.Height - 10), new Point(topSeparatorPanel.Width - 20, topSeparatorPanel.Height - 10));
+				e.Graphics.DrawLine(penSep2, new Point(20, topSeparatorPanel.Height - 9), new Point(topSeparatorPanel.Width - 20, topSeparatorPanel.Height - 9));
 			}
 		}
 
-		private void panel3_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+		private void bottomSeparatorPanel_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			if(currentTheme == null)
 			{
@@ -790,8 +790,8 @@ namespace QuaviLor.Dashboard.UI
 
 			using(Pen penSep1 = new Pen(currentTheme.V2Sep1), penSep2 = new Pen(currentTheme.V2Sep2))
 			{
-				e.Graphics.DrawLine(penSep1, new Point(20, 0), new Point(panel3.Width - 20, 0));
-				e.Graphics.DrawLine(penSep2, new Point(20, 1), new Point(panel3.Width - 20, 1));
+				e.Graphics.DrawLine(penSep1, new Point(20, 0), new Point(systemButtonsPanel.Width - 20, 0));
+				e.Graphics.DrawLine(penSep2, new Point(20, 1), new Point(systemButtonsPanel.Width - 20, 1));
 			}
 		}
 
@@ -864,7 +864,7 @@ namespace QuaviLor.Dashboard.UI
 			}
 		}
 
-		private void menuItem13_Click(object sender, System.EventArgs e)
+		private void RestartClick(object sender, System.EventArgs e)
 		{
 			Process.Start(Core.ApplicationPath, "/waitforit");
 			this.Close();
@@ -886,32 +886,32 @@ namespace QuaviLor.Dashboard.UI
 		/// </summary>
 		private void ChangeThemeForm_ApplyTheme(string strTheme)
 		{
-			componentContainer1.ChangeTheme(strTheme);
-			componentContainer2.ChangeTheme(strTheme);
-			componentContainer3.ChangeTheme(strTheme);
+			topContainer.ChangeTheme(strTheme);
+			bottomContainer.ChangeTheme(strTheme);
+			centerContainer.ChangeTheme(strTheme);
 
 			// Load current theme, set background
 			currentTheme = new ThemeClass(strTheme, false);
 
 			if(!currentTheme.ShowSep)
 			{
-				panel2.Hide();
-				panel4.Hide();
+				topSeparatorPanel.Hide();
+				bottomSeparatorPanel.Hide();
 			}
 			else
 			{
-				panel2.Show();
-				panel4.Show();
+				topSeparatorPanel.Show();
+				bottomSeparatorPanel.Show();
 			}
 
 			ThemeButtons();
 
-			panel1.Height = currentTheme.ControlHeight;
+			topPanel.Height = currentTheme.ControlHeight;
 			CreateBackgroundImage();
 			this.Invalidate();
-			panel1.Invalidate();
-			panel2.Invalidate();
-			panel3.Invalidate();
+			topPanel.Invalidate();
+			topSeparatorPanel.Invalidate();
+			systemButtonsPanel.Invalidate();
 		}
 
 		private void CheckPreferences()
@@ -961,30 +961,30 @@ namespace QuaviLor.Dashboard.UI
 			strScreen = Core.Preferences.DockScreen;
 
 			// Guards against calls made before the designer panels exist.
-			if(panel3 == null || panel4 == null)
+			if(systemButtonsPanel == null || bottomSeparatorPanel == null)
 				return;
 
 			if(Core.Preferences.ShowSystemButtons)
 			{
-				panel3.Show();
+				systemButtonsPanel.Show();
 
 				if(theme.ShowSep == false)
-					panel4.Hide();
+					bottomSeparatorPanel.Hide();
 				else
-					panel4.Show();
+					bottomSeparatorPanel.Show();
 			}
 			else
 			{
-				panel3.Hide();
-				panel4.Hide();
+				systemButtonsPanel.Hide();
+				bottomSeparatorPanel.Hide();
 			}
 
 			this.TopMost = Core.Preferences.AlwaysOnTop;
 
 			if(bAutoHide)
-				timer1.Start();	
+				hideTimer.Start();	
 			else
-				timer1.Stop();
+				hideTimer.Stop();
 			
 			if(Core.Preferences.DockScreen == "Primary Screen")
 				DockAppBar(Core.Preferences.ScreenSide.ToString());
@@ -1012,21 +1012,21 @@ namespace QuaviLor.Dashboard.UI
 		{
 			// Auto-hide counts 5 s, the timer interval, from losing focus. Activation cancels it.
 			if(bAutoHide)
-				timer1.Start();
+				hideTimer.Start();
 		}
 
 		internal void MainForm_Activated(object sender, System.EventArgs e)
 		{
-			timer1.Stop();
+			hideTimer.Stop();
 		}
 
 		/// <summary>
 		/// Hides the bar to the tray and releases the appbar space. The explanatory balloon is
 		/// shown only while HideNoteShown is missing or "false", and it is then set to "true".
 		/// </summary>
-		private void timer1_Tick(object sender, System.EventArgs e)
+		private void hideTimer_Tick(object sender, System.EventArgs e)
 		{
-			timer1.Stop();
+			hideTimer.Stop();
 			this.Hide();
 
 			// A handler is added on every hide; hideIcon_Click takes it off again.
@@ -1073,9 +1073,9 @@ namespace QuaviLor.Dashboard.UI
 			alWndMessages.Add(MessageNumber);
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void minimizeButton_Click(object sender, System.EventArgs e)
 		{
-			timer1.Stop();
+			hideTimer.Stop();
 			this.Hide();
 
 			hideIcon.Click +=new EventHandler(hideIcon_Click);
