@@ -136,12 +136,11 @@ namespace QuaviLor.Dashboard.Components
 			base.OnPaint(e);
 			
 			// Create the drawing tools
-			int height = this.ClientRectangle.Height;
 			Pen					p = new Pen(Color.Black, 1);
 			SolidBrush			b = new SolidBrush(Color.FromArgb(98,119,181));
 			Font				f;
 			try {
-				f = new Font("Verdana", Convert.ToSingle(7.5), FontStyle.Bold);
+				f = new Font("Verdana", 7.5f, FontStyle.Bold);
 			} catch (ArithmeticException) {
 				f = this.Font;
 			}

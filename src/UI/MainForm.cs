@@ -25,10 +25,10 @@ namespace QuaviLor.Dashboard.UI
 		#region Windows Initialization Code
 		[DllImport("user32.dll" , EntryPoint = "SendMessage")]
 		public static extern int SendMessage(
-			int _WindowHandler ,
-			int _WM_USER ,
-			int _data ,
-			int _id );
+			int hWnd ,
+			int Msg ,
+			int wParam ,
+			int lParam );
 
 		private MELLANOContextMenu mainMenu = null;
 		private bool bIgnoreRemoting = false;
@@ -152,12 +152,10 @@ namespace QuaviLor.Dashboard.UI
 				case 1024:
 					QuaviLor.Dashboard.Core.DeserializePrefs();
 					bool success = ComponentWrangler.LoadSingleComponent(QuaviLor.Dashboard.Core.Preferences[QuaviLor.Dashboard.Core.Preferences.Count - 1]);
-					IntPtr l = m.LParam;
-
 					// LParam 1 means the component cannot be loaded into the running process, so
 					// the app relaunches itself with "/waitforit" and closes instead of
 					// initialising it here.
-					if(l.ToInt32() == 1)
+					if(m.LParam.ToInt32() == 1)
 					{
 						// Set before Close so that MainForm_FormClosed records the flag in the
 						// registry instead of asking to upload preferences during this restart.
@@ -274,7 +272,7 @@ namespace QuaviLor.Dashboard.UI
 			// The menu colour is sampled from the top-centre pixel of the theme's component
 			// background. For example, a 156-pixel-wide image gives pixel (78, 0).
 			Color mainColor = currentTheme.V2ComponentBackground.GetPixel(currentTheme.V2ComponentBackground.Width / 2, 0);
-			mainMenu = new MELLANOContextMenu(this, mainColor, SystemColors.ControlLightLight, mainColor, currentTheme.V2FontColor, new Font(currentTheme.V2FontName, (float)8.5));
+			mainMenu = new MELLANOContextMenu(this, mainColor, SystemColors.ControlLightLight, mainColor, currentTheme.V2FontColor, new Font(currentTheme.V2FontName, 8.5f));
 			
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Change Theme", new EventHandler(ChangeThemeClick)));
 			mainMenu.MenuItems.Add(new MELLANOMenuItem(mainMenu, "Switch Side", new EventHandler(SwitchSideClick)));
@@ -306,29 +304,28 @@ namespace QuaviLor.Dashboard.UI
 		/// <summary>
 		/// Sequence: open this process's token, look up the shutdown privilege, enable it, then ask
 		/// Windows to end the session. The privilege is required for shutdown and reboot. The
-		/// return values are stored in ok but are not checked.
+		/// return values are not checked.
 		/// </summary>
 		private void DoExitWin(int flg)
 		{
-			bool ok;
 			TokPriv1Luid tp;
 
 			IntPtr hproc = GetCurrentProcess();
 			IntPtr htok = IntPtr.Zero;
-			ok = OpenProcessToken(hproc,
+			OpenProcessToken(hproc,
 				TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref htok);
 			// Count is 1 because the struct carries exactly one privilege entry. Pack=1 keeps the
 			// layout that AdjustTokenPrivileges expects for a single LUID and its attributes.
 			tp.Count = 1;
 			tp.Luid = 0;
 			tp.Attr = SE_PRIVILEGE_ENABLED;
-			ok = LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, 
+			LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, 
 				ref tp.Luid);
 			// Passing zero length and null buffers means the previous privilege state is not
 			// returned.
-			ok = AdjustTokenPrivileges(htok, false, 
+			AdjustTokenPrivileges(htok, false, 
 				ref tp, 0, IntPtr.Zero, IntPtr.Zero);
-			ok = ExitWindowsEx(flg, SHTDN_REASON_FLAG_PLANNED);
+			ExitWindowsEx(flg, SHTDN_REASON_FLAG_PLANNED);
 		}
 
 		#endregion
@@ -665,7 +662,6 @@ namespace QuaviLor.Dashboard.UI
 
 		private void PreferencesClick(object sender, System.EventArgs e)
 		{
-			bool autohideOnExit = bAutoHide;
 			bAutoHide = false;
 			hideTimer.Stop();
 
@@ -697,7 +693,7 @@ namespace QuaviLor.Dashboard.UI
 			mainMenu.EndColor = SystemColors.ControlLightLight;
 			mainMenu.SideColor = currentTheme.V2ComponentBackground.GetPixel(currentTheme.V2ComponentBackground.Width / 2, 0);
 			mainMenu.FontColor = currentTheme.V2FontColor;
-			mainMenu.Font = new Font(currentTheme.V2FontName, Convert.ToSingle(8.5));
+			mainMenu.Font = new Font(currentTheme.V2FontName, 8.5f);
 			mainMenu.CreateActiveBackground(20);
 		}
 
@@ -1031,7 +1027,7 @@ namespace QuaviLor.Dashboard.UI
 
 			// A handler is added on every hide; hideIcon_Click takes it off again.
 			hideIcon.Click +=new EventHandler(hideIcon_Click);
-			hideIcon.Icon = (Icon)hideImage;
+			hideIcon.Icon = hideImage;
 			hideIcon.Visible = true;
 
 			// Show balloon message if needed
@@ -1079,7 +1075,7 @@ namespace QuaviLor.Dashboard.UI
 			this.Hide();
 
 			hideIcon.Click +=new EventHandler(hideIcon_Click);
-			hideIcon.Icon = (Icon)hideImage;
+			hideIcon.Icon = hideImage;
 			hideIcon.Visible = true;
 
 			UndockAppBar();

@@ -94,13 +94,11 @@ namespace QuaviLor.Dashboard.UI.AssemblyEnumerator
 			}
 			
 			string strComponentTitle=tmpListItem.ComponentTitle;
-			string strSupportEmail=tmpListItem.SupportEmail;
-			string strSupportUrl=tmpListItem.SupportUrl;
 			Icon icoComponentIcon=null;
 			Bitmap bitComponentIcon=null;
-			LinkLabel lblEmail=((AssemblyObject)Items[e.Index]).EmailLink;
-			LinkLabel lblUrl=((AssemblyObject)Items[e.Index]).UrlLink;
-			Button butRemove=((AssemblyObject)Items[e.Index]).RemoveButton;
+			LinkLabel lblEmail=tmpListItem.EmailLink;
+			LinkLabel lblUrl=tmpListItem.UrlLink;
+			Button butRemove=tmpListItem.RemoveButton;
 			Color colBackground;
 
 			if ( tmpListItem.ComponentIcon is Icon )
@@ -108,7 +106,7 @@ namespace QuaviLor.Dashboard.UI.AssemblyEnumerator
 			else
 				bitComponentIcon=(Bitmap)tmpListItem.ComponentIcon;
 
-			if ( !((AssemblyObject)Items[e.Index]).Selected )
+			if ( !tmpListItem.Selected )
 			{
 				e.Graphics.FillRectangle(Brushes.White,e.Bounds.Left,e.Bounds.Top,e.Bounds.Width,e.Bounds.Height);
 
