@@ -30,9 +30,9 @@ namespace QuaviLor.Dashboard
             string SupportUrl = null;
             string InstallCategory = null;
 
-            bool bdmy = false;
+            bool bRestartRequired = false;
 
-            return GetAssemblyInformation(strDll, ref bdmy, ref ComponentName, ref ComponentFile, ref SupportEmail, ref SupportUrl, ref InstallCategory, ref icon, ref wicon);
+            return GetAssemblyInformation(strDll, ref bRestartRequired, ref ComponentName, ref ComponentFile, ref SupportEmail, ref SupportUrl, ref InstallCategory, ref icon, ref wicon);
         }
 
         /// <summary>

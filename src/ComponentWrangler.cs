@@ -22,7 +22,7 @@ namespace QuaviLor.Dashboard
     static class ComponentWrangler
     {
         [System.Runtime.InteropServices.DllImport("user32.dll")]
-        public static extern int SendMessage(int _WindowHandler, int _WM_USER, int _data, int _id);
+        public static extern int SendMessage(int hWnd, int Msg, int wParam, int lParam);
         #region Private Members
         internal static List<IComponentInterface> _components = new List<IComponentInterface>();
         static List<PrefsComponent> _ignoredComponents = new List<PrefsComponent>();
@@ -53,9 +53,9 @@ namespace QuaviLor.Dashboard
             // Roman.
             try
             {
-                objComponent.ComponentFont = new Font(currentTheme.V2FontName, Convert.ToSingle(7.5));
+                objComponent.ComponentFont = new Font(currentTheme.V2FontName, 7.5f);
             }
-            catch (Exception) { objComponent.ComponentFont = new Font("Times New Roman", Convert.ToSingle(8)); }
+            catch (Exception) { objComponent.ComponentFont = new Font("Times New Roman", 8f); }
         }
         #endregion
 
@@ -68,15 +68,14 @@ namespace QuaviLor.Dashboard
             // Each loaded panel's preferences entry is looked up by file name before the list is
             // cleared, so afterwards the preferences hold only panels that were loaded, in their
             // current order. Entries that failed to load are dropped.
-            List<PrefsComponent> ignoredComponents = new List<PrefsComponent>();
+            List<PrefsComponent> loadedComponents = new List<PrefsComponent>();
             for (int i = 0; i < _components.Count; i++)
             {
-                PrefsComponent tempComp = Core.Preferences.FindComponentByFileName(_components[i].ComponentMainFile);
-                ignoredComponents.Add(tempComp);
+                loadedComponents.Add(Core.Preferences.FindComponentByFileName(_components[i].ComponentMainFile));
             }
             Core.Preferences.ClearComponents();
-            foreach (PrefsComponent ignoredComponent in ignoredComponents)
-                Core.Preferences.AddComponent(ignoredComponent);
+            foreach (PrefsComponent loadedComponent in loadedComponents)
+                Core.Preferences.AddComponent(loadedComponent);
             // Each panel gets ClosingComponent before Hide and Dispose so it can save its own
             // state while its controls still exist.
             for (int i = 0; i < _components.Count; i++)
@@ -114,13 +113,13 @@ namespace QuaviLor.Dashboard
             // Dropping a panel onto itself would remove it and then look up its own index as -1,
             // so this case returns early.
             if (componentTag == componentTagDroppedOnto) return;
-            IComponentInterface comp1 = FindComponent(componentTag);
-            IComponentInterface comp2 = FindComponent(componentTagDroppedOnto);
+            IComponentInterface draggedComponent = FindComponent(componentTag);
+            IComponentInterface targetComponent = FindComponent(componentTagDroppedOnto);
             // The dragged panel is removed first, so the index of the target is read from the
             // shortened list. The dragged panel then lands just before the target. Example: in
             // A,B,C,D, dropping D onto B gives A,D,B,C, and dropping A onto C gives B,A,C,D.
-            _components.Remove(comp1);
-            _components.Insert(_components.IndexOf(comp2), comp1);
+            _components.Remove(draggedComponent);
+            _components.Insert(_components.IndexOf(targetComponent), draggedComponent);
         }
         /// <summary>
         /// Finds a loaded component.

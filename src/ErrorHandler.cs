@@ -58,8 +58,7 @@ namespace QuaviLor.Dashboard
                 bRVal = true;
                 string strDll = Path.GetDirectoryName(strTemp);
                 strDll = Path.GetDirectoryName(strDll);
-                string strFinal = Path.GetFileName(strDll);
-                strDllName = strFinal;
+                strDllName = Path.GetFileName(strDll);
             }
             // check if in components directory
             if (Path.GetDirectoryName(strTemp).IndexOf(Core.ComponentsPath) != -1)
