@@ -49,9 +49,9 @@ namespace QuaviLor.Dashboard
 					string strUrl="";
 					Bitmap bitBitmapIcon=null;
 					Icon icoIconIcon=null;
-					bool isIcon=false;
+					bool bRestartRequired=false;
 				
-					objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
+					objLoader.GetAssemblyInformation(strDLL,ref bRestartRequired,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
 				
 					arrReturnValue.Add(new AssemblyObject(strTechnicalName,strComponentTitle,strPublisher,strEmail,strUrl,bitBitmapIcon,icoIconIcon));
 				}
@@ -102,9 +102,9 @@ namespace QuaviLor.Dashboard
 					string strUrl="";
 					Bitmap bitBitmapIcon=null;
 					Icon icoIconIcon=null;
-					bool isIcon=false;
+					bool bRestartRequired=false;
 				 
-					objLoader.GetAssemblyInformation(strDLL,ref isIcon,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
+					objLoader.GetAssemblyInformation(strDLL,ref bRestartRequired,ref strComponentTitle,ref strTechnicalName,ref strEmail,ref strUrl,ref strPublisher,ref bitBitmapIcon,ref icoIconIcon);
 				
 					// Installed entries keep the preference's main-file path as their name, whereas
 					// folder entries use the technical name the loader reports.
