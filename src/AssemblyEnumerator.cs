@@ -35,7 +35,7 @@ namespace QuaviLor.Dashboard
 				if ( arrAssemblies == null )
 					return null;
 			
-				// The loader type lives in the "handler" assembly, resolved from the startup folder
+				// The loader type lives in the "dashboard" assembly, resolved from the startup folder
 				// set as ApplicationBase above; the returned object is a proxy, so every out value
 				// crosses the domain boundary.
 				AssemblyLoader objLoader=(AssemblyLoader) objAppDomain.CreateInstanceAndUnwrap("dashboard","QuaviLor.Dashboard.AssemblyLoader");
